@@ -1,0 +1,11 @@
+namespace Fiddler.WebUi.Services.GeneralInformation
+{
+    public enum GeneralInformationEntry
+    {
+        ProductVersion,
+        GoogleAnalyticsTrackingId,
+        InformalProductName,
+        DefaultSessionsStorageFormat,
+        DefaultSessionsStorageFormatExtension,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Fiddler.WebUi.Services.GeneralInformation
+{
+    public enum OperatingSystemPlatform
+    {
+        Windows,
+        Linux,
+        MacOS,
+    }
+}

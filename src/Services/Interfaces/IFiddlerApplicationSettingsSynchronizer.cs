@@ -1,0 +1,7 @@
+namespace Fiddler.WebUi.Services.Interfaces
+{
+    public interface IFiddlerApplicationSettingsSynchronizer
+    {
+        void Initialize();
+    }
+}

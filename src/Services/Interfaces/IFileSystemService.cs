@@ -1,0 +1,7 @@
+namespace Fiddler.WebUi.Services.Interfaces
+{
+    public interface IFileSystemService
+    {
+        void InitializeDirectories();
+    }
+}

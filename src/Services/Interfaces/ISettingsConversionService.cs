@@ -1,0 +1,8 @@
+namespace Fiddler.WebUi.Services.Interfaces
+{
+    public interface ISettingsConversionService
+    {
+        void EnsureLatestSettings();
+        void Initialize();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+
+namespace Fiddler.WebUi.Services.Paths
+{
+    public enum ExternalResource
+    {
+        [EnumMember(Value = "documentation")]
+        Documentation,
+    }
+}

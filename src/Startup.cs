@@ -1,0 +1,181 @@
+using System;
+using System.Reactive.Subjects;
+using Fiddler.ProxyServices.Extensions;
+using Fiddler.WebUi.Extensions;
+using Fiddler.WebUi.Helpers;
+using Fiddler.WebUi.Hubs;
+using Fiddler.WebUi.Logging;
+using Fiddler.WebUi.Middlewares;
+using Fiddler.WebUi.Services;
+using Fiddler.WebUi.Services.AutoResponder;
+using Fiddler.WebUi.Services.Backend;
+using Fiddler.WebUi.Services.Composer;
+using Fiddler.WebUi.Services.Interfaces;
+using Fiddler.WebUi.Services.JAM;
+using Fiddler.WebUi.Services.License;
+using Fiddler.WebUi.Services.NetworkInformation;
+using Fiddler.WebUi.Services.RelatedSessions;
+using Fiddler.WebUi.Services.Sessions.SessionData;
+using Fiddler.WebUi.Services.Users;
+using Fiddler.WebUi.Store;
+using Fiddler.WebUi.Store.States;
+using MessagePack;
+using MessagePack.Resolvers;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Primitives;
+
+namespace Fiddler.WebUi
+{
+    [MessagePackObject]
+    public class Startup
+    {
+        public Startup(IConfiguration configuration) => Configuration = configuration;
+
+        [Key("configuration")]
+        public IConfiguration Configuration { get; }
+        private ILogger FiddlerCoreLogger { get; set; }
+
+        // This method gets called by the runtime. Use this method to add services to the container.
+        public void ConfigureServices(IServiceCollection services)
+        {
+            services
+                .AddCors(options =>
+                {
+                    options.AddPolicy("CorsPolicy",
+                        builder => builder.AllowAnyMethod().AllowAnyHeader()
+                            .WithOrigins("*")
+                        );
+                });
+            services.AddMvc();
+            services
+                .AddCertificateProvider()
+                .AddFiddlerProxyManager()
+                .AddProxyServices();
+            services.AddFileSystemService();
+            services.AddSettingsServices();
+            services.AddCertificateServices();
+            services.AddExtensionsClasses();
+            services.AddSerialization();
+            services.AddStringEncoding();
+            services.AddPathsService();
+            services.AddFileStorage();
+            services.AddVersionsService();
+            services.AddGeneralInformation();
+            services.AddSessionTranscodersLoader();
+            services.AddSessionStorageFormatsProvider();
+            services.AddSessionUtilities();
+            services.AddClientCommunication();
+            services.AddSingleton<SessionsProcessingPersistenceService>();
+            services.AddSingleton<AutoResponderService>();
+            services.AddSingleton<UsersService>();
+            services.AddSingleton<DerivedDataService>();
+            services.AddSingleton<ComposerService>();
+            services.AddSingleton<ComposerCollectionsService>();
+            services.AddSingleton<RelatedSessionsService>();
+            services.AddSingleton<LiveSessionsRepository>();
+            services.AddSingleton<SnapshotsRepository>();
+            services.AddSingleton<BackendService>();
+            services.AddSingleton<LicenseService>();
+            services.AddSingleton<SessionDataService>();
+            services.AddSingleton<AutoResponderDataService>();
+            services.AddSingleton<JAMDataService>();
+            services.AddSingleton<FiddlerStore>();
+            services.AddInspectors();
+            services.AddSingleton(NetworkInformationService.Instance);
+            services.AddProxyManager();
+            services.AddSingleton(ShutdownService.Instance);
+
+            services.AddSignalR(options =>
+                {
+                    options.EnableDetailedErrors = true;
+                    options.MaximumReceiveMessageSize = null;
+                })
+                .AddMessagePackProtocol(options =>
+                {
+                    options.SerializerOptions = options.SerializerOptions.WithResolver(ContractlessStandardResolver.Instance);
+                });
+        }
+
+        // This method gets called by the runtime. Use this method to configure the HTTP request pipeline.
+        public void Configure(IApplicationBuilder app,
+            IWebHostEnvironment env,
+            IHostApplicationLifetime applicationLifetime,
+            ILoggerFactory loggerFactory)
+        {
+            ConfigureFileLoggingProvider(loggerFactory);
+            FiddlerCoreLogger = loggerFactory.CreateLogger("FiddlerCoreLogger");
+
+            // Run custom code when the application has started and when it is stopping
+            applicationLifetime.ApplicationStarted.Register(() => ConfigureCustomStartupCode(app.ApplicationServices));
+            applicationLifetime.ApplicationStopping.Register(() => ConfigureCustomShutdownCode(app.ApplicationServices, loggerFactory));
+
+            if (env.IsDevelopment())
+            {
+                app.UseDeveloperExceptionPage();
+            }
+            else
+            {
+                app.UseExceptionHandler("/Home/Error");
+            }
+
+            app.Use(async (context, next) =>
+            {
+                context.Response.Headers.Add("fiddler-orchestra-generated", "*");
+                await next.Invoke();
+            });
+            app.UseShutdownRequestHandler();
+
+            app.UseRouting();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.MapControllerRoute(
+                    name: "default",
+                    pattern: "{controller}/{action=Index}/{id?}");
+
+                endpoints.MapHub<FiddlerHub>("/fiddlerhub");
+            });
+
+            app.UseWebSockets();
+            app.Map("/ws/uiState", (buider) => buider.UseMiddleware<UIStateMiddleware>());
+
+            app.UseCors("CorsPolicy");
+        }
+
+        private void ConfigureCustomStartupCode(IServiceProvider serviceProvider)
+        {
+            FiddlerApplication.Log.OnLogString += OnFiddlerApplicationLogString;
+            FiddlerApplication.InitConnectoids();
+
+            Console.WriteLine("Server ready");
+        }
+        private void ConfigureCustomShutdownCode(IServiceProvider serviceProvider, ILoggerFactory loggerFactory)
+        {
+            FiddlerApplication.Log.OnLogString -= OnFiddlerApplicationLogString;
+
+            var proxyManager = serviceProvider.GetRequiredService<IProxyManager>();
+            if (proxyManager.IsProxyListening)
+                proxyManager.Stop();
+
+            loggerFactory.Dispose();
+        }
+
+        private void OnFiddlerApplicationLogString(object obj, LogEventArgs args)
+        {
+            FiddlerCoreLogger.LogInformation(args.LogString);
+        }
+
+        private void ConfigureFileLoggingProvider(ILoggerFactory loggerFactory)
+        {
+            var logFilePath = Configuration.GetValue<string>("logFilePath");
+            var logMaxSize = Configuration.GetValue<long>("logMaxSize");
+
+            loggerFactory.AddProvider(new FileLoggerProvider(logFilePath, logMaxSize));
+        }
+    }
+}
