@@ -7,14 +7,11 @@ using Fiddler.WebUi.Hubs;
 using Fiddler.WebUi.Logging;
 using Fiddler.WebUi.Middlewares;
 using Fiddler.WebUi.Services;
-using Fiddler.WebUi.Services.AutoResponder;
-using Fiddler.WebUi.Services.Backend;
 using Fiddler.WebUi.Services.Composer;
 using Fiddler.WebUi.Services.Interfaces;
-using Fiddler.WebUi.Services.JAM;
-using Fiddler.WebUi.Services.License;
 using Fiddler.WebUi.Services.NetworkInformation;
 using Fiddler.WebUi.Services.RelatedSessions;
+using Fiddler.WebUi.Services.Sessions.SessionArchiving;
 using Fiddler.WebUi.Services.Sessions.SessionData;
 using Fiddler.WebUi.Services.Users;
 using Fiddler.WebUi.Store;
@@ -52,7 +49,7 @@ namespace Fiddler.WebUi
                             .WithOrigins("*")
                         );
                 });
-            services.AddMvc();
+            services.AddMvc().AddNewtonsoftJson();
             services
                 .AddCertificateProvider()
                 .AddFiddlerProxyManager()
@@ -60,6 +57,7 @@ namespace Fiddler.WebUi
             services.AddFileSystemService();
             services.AddSettingsServices();
             services.AddCertificateServices();
+            services.AddAnalytics();
             services.AddExtensionsClasses();
             services.AddSerialization();
             services.AddStringEncoding();
@@ -71,20 +69,12 @@ namespace Fiddler.WebUi
             services.AddSessionStorageFormatsProvider();
             services.AddSessionUtilities();
             services.AddClientCommunication();
-            services.AddSingleton<SessionsProcessingPersistenceService>();
-            services.AddSingleton<AutoResponderService>();
             services.AddSingleton<UsersService>();
-            services.AddSingleton<DerivedDataService>();
-            services.AddSingleton<ComposerService>();
             services.AddSingleton<ComposerCollectionsService>();
             services.AddSingleton<RelatedSessionsService>();
             services.AddSingleton<LiveSessionsRepository>();
             services.AddSingleton<SnapshotsRepository>();
-            services.AddSingleton<BackendService>();
-            services.AddSingleton<LicenseService>();
             services.AddSingleton<SessionDataService>();
-            services.AddSingleton<AutoResponderDataService>();
-            services.AddSingleton<JAMDataService>();
             services.AddSingleton<FiddlerStore>();
             services.AddInspectors();
             services.AddSingleton(NetworkInformationService.Instance);
@@ -151,6 +141,23 @@ namespace Fiddler.WebUi
         {
             FiddlerApplication.Log.OnLogString += OnFiddlerApplicationLogString;
             FiddlerApplication.InitConnectoids();
+            FiddlerApplication.oSAZProvider = new DefaultSAZProvider();
+
+            serviceProvider.GetRequiredService<UsersService>().SignInAsync().GetAwaiter().GetResult();
+            serviceProvider.GetRequiredService<IFileSystemService>().InitializeDirectories();
+            serviceProvider.GetRequiredService<IVersionsService>().Initialize();
+            var settingsConversionService = serviceProvider.GetRequiredService<ISettingsConversionService>();
+            settingsConversionService.Initialize();
+            settingsConversionService.EnsureLatestSettings();
+            serviceProvider.GetRequiredService<ISettingsService>().Initialize();
+            serviceProvider.GetRequiredService<IFiddlerApplicationSettingsSynchronizer>().Initialize();
+            serviceProvider.GetRequiredService<ICertificateManager>().Initialize();
+            var analyticsService = serviceProvider.GetRequiredService<IAnalyticsService>();
+            analyticsService.Initialize();
+            serviceProvider.GetRequiredService<IFeatureTrackingService>().Initialize();
+            analyticsService.Start();
+            serviceProvider.GetRequiredService<SnapshotsRepository>().Initialize();
+            serviceProvider.GetRequiredService<SessionDataService>().Initialize();
 
             Console.WriteLine("Server ready");
         }

@@ -5,6 +5,7 @@ using Fiddler.WebUi.Models.AutoUpdate;
 using Fiddler.WebUi.Models.Notifications;
 using Fiddler.WebUi.Models.Sessions;
 using Fiddler.WebUi.Services.Interfaces;
+using Fiddler.WebUi.Services.Sessions.SessionData;
 using Fiddler.WebUi.Services.WebSockets;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
@@ -93,7 +94,7 @@ namespace Fiddler.WebUi.Middlewares
                         }
                         else
                         {
-                            this.sessionsImporter.ImportSessions(payloadForImport.sessionStorageFormat.formatName, payloadForImport.targetPath);
+                            this.sessionsImporter.ImportSessions(payloadForImport.sessionStorageFormat.FormatName, payloadForImport.targetPath, null);
                         }
                     }
 
@@ -149,11 +150,11 @@ namespace Fiddler.WebUi.Middlewares
         {
             if (payload.exportSelectedSessionsOnly)
             {
-                this.sessionsExporter.ExportSelectedSessions(payload.sessionStorageFormat.formatName, payload.targetPath, payload.selectedIndices);
+                this.sessionsExporter.ExportSessions(SessionDataService.LiveSessionsSourceId, payload.sessionStorageFormat.FormatName, payload.targetPath, payload.selectedIndices);
             }
             else
             {
-                this.sessionsExporter.ExportAllSessions(payload.sessionStorageFormat.formatName, payload.targetPath);
+                this.sessionsExporter.ExportSessions(SessionDataService.LiveSessionsSourceId, payload.sessionStorageFormat.FormatName, payload.targetPath, null);
             }
         }
 
@@ -172,7 +173,7 @@ namespace Fiddler.WebUi.Middlewares
         {
             if (IsPermissionGranted(result))
             {
-                this.SendMessage(MessageType.InstallUpdates, result);
+                this.SendMessage(MessageType.InstallUpdate, result);
             }
             else
             {

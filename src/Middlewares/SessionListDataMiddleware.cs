@@ -10,6 +10,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using MessagesJSON = Fiddler.WebUi.Models.MessageWithPayload<string>;
+using SessionExtensions = Fiddler.WebUi.Extensions.SessionExtensions;
 
 namespace Fiddler.WebUi.Middlewares
 {
@@ -110,7 +111,7 @@ namespace Fiddler.WebUi.Middlewares
                 },
                 onUpdatedSnapshot: (updatedSnapshot) =>
                 {
-                    SendMessage(MessageType.UpdatedSnapshot, updatedSnapshot);
+                    SendMessage(MessageType.SnapshotUpdated, updatedSnapshot);
                 }
             );
 

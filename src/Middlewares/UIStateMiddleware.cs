@@ -46,9 +46,9 @@ namespace Fiddler.WebUi.Middlewares
             NetworkInformationService.Instance.NetworkAvailabilityUpdate -= this.OnNetworkAvailabilityUpdate;
         }
 
-        private void SendInitialNetworkInformation(NetworkInformation networkInfo)
+        private void SendInitialNetworkInformation(Models.NetworkInformation networkInfo)
         {
-            SendMessage(MessageType.NetworkInformation, networkInfo);
+            SendMessage(MessageType.InitialNetworkInformation, networkInfo);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Fiddler.WebUi.Middlewares
         /// </summary>
         private void OnNetworkAvailabilityUpdate(object sender, bool newStatus)
         {
-            SendMessage(MessageType.NetworkAvailabilityUpdate, newStatus);
+            SendMessage(MessageType.NetworkAvailabilityUpdated, newStatus);
         }
 
         private void OnHostAddressesUpdate(object sender,

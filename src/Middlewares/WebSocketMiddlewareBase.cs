@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Fiddler.WebUi.Middlewares.Extensions;
 using Fiddler.WebUi.Services.WebSockets;
 using Microsoft.AspNetCore.Http;
 

@@ -90,5 +90,14 @@ namespace Fiddler.WebUi.Models
         NewSnapshot = 29,
         [EnumMember(Value = "snapshot-updated")]
         SnapshotUpdated = 30,
+
+        [EnumMember(Value = "clear-sessions")]
+        ClearSessions = 31,
+
+        [EnumMember(Value = "show-import-session-dialog")]
+        ShowImportSessionDialog = 32,
+
+        [EnumMember(Value = "show-export-session-dialog")]
+        ShowExportSessionDialog = 33,
     }
 }

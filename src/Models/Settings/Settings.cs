@@ -1,4 +1,6 @@
 using MessagePack;
+using Fiddler.WebUi.SettingsConversion;
+using Fiddler.WebUi.SettingsConversion.Interfaces;
 
 namespace Fiddler.WebUi.Models.Settings
 {
@@ -7,7 +9,8 @@ namespace Fiddler.WebUi.Models.Settings
     /// touching the source.
     /// </summary>
     [MessagePackObject]
-    public class Settings : System.ICloneable
+    [SettingsVersion(2)]
+    public class Settings : System.ICloneable, ISettings
     {
         [Key("general")]
         public GeneralSettings General { get; set; }

@@ -54,9 +54,9 @@ namespace Fiddler.WebUi.Services.Analytics
         private void OnSettingsChanged(object sender, SettingsChangedEventArgs e)
         {
             // Acts only when enableAnalytics actually changes; other settings changes are ignored.
-            if (e.OldSettings.general.enableAnalytics != e.NewSettings.general.enableAnalytics)
+            if (e.OldSettings.General.EnableAnalytics != e.NewSettings.General.EnableAnalytics)
             {
-                if (e.NewSettings.general.enableAnalytics)
+                if (e.NewSettings.General.EnableAnalytics)
                 {
                     StartInternal();
                 }
@@ -74,11 +74,11 @@ namespace Fiddler.WebUi.Services.Analytics
         public void Start()
         {
             Models.Settings.Settings settings = this.settingsService.Get();
-            if (settings.general.enableAnalytics)
+            if (settings.General.EnableAnalytics)
             {
                 StartInternal();
             }
-            else if (!settings.notifications.isJoinAnalyticsNotificationAlreadyShown)
+            else if (!settings.Notifications.IsJoinAnalyticsNotificationAlreadyShown)
             {
                 ShowAnalyticsNotification();
             }
@@ -123,10 +123,10 @@ namespace Fiddler.WebUi.Services.Analytics
             {
                 var dialogResult = (PermissionNotificationResult)result;
                 Models.Settings.Settings settings = settingsService.Get();
-                settings.notifications.isJoinAnalyticsNotificationAlreadyShown = true;
+                settings.Notifications.IsJoinAnalyticsNotificationAlreadyShown = true;
                 if (dialogResult == PermissionNotificationResult.Approve)
                 {
-                    settings.general.enableAnalytics = true;
+                    settings.General.EnableAnalytics = true;
                     this.StartInternal();
                 }
 

@@ -52,48 +52,48 @@ namespace Fiddler.WebUi.Services.Analytics
         /// </summary>
         private void OnSettingsChanged(object sender, SettingsChangedEventArgs e)
         {
-            this.TrackSettingsChanges(e.OldSettings.general, e.NewSettings.general);
-            this.TrackSettingsChanges(e.OldSettings.https, e.NewSettings.https);
-            this.TrackSettingsChanges(e.OldSettings.connections, e.NewSettings.connections);
-            this.TrackSettingsChanges(e.OldSettings.gateway, e.NewSettings.gateway);
-            this.TrackSettingsChanges(e.OldSettings.toolbar, e.NewSettings.toolbar);
-            this.TrackSettingsChanges(e.OldSettings.notifications, e.NewSettings.notifications);
+            this.TrackSettingsChanges(e.OldSettings.General, e.NewSettings.General);
+            this.TrackSettingsChanges(e.OldSettings.Https, e.NewSettings.Https);
+            this.TrackSettingsChanges(e.OldSettings.Connections, e.NewSettings.Connections);
+            this.TrackSettingsChanges(e.OldSettings.Gateway, e.NewSettings.Gateway);
+            this.TrackSettingsChanges(e.OldSettings.Toolbar, e.NewSettings.Toolbar);
+            this.TrackSettingsChanges(e.OldSettings.Notifications, e.NewSettings.Notifications);
         }
 
         private void TrackSettingsChanges(GeneralSettings oldSettings, GeneralSettings newSettings)
         {
-            TrackSettingChangedValue(oldSettings.enableAutoUpdate, newSettings.enableAutoUpdate, "EnableAutoUpdate");
-            TrackSettingChangedValue(oldSettings.enableAnalytics, newSettings.enableAnalytics, "EnableAnalytics");
+            TrackSettingChangedValue(oldSettings.EnableAutoUpdate, newSettings.EnableAutoUpdate, "EnableAutoUpdate");
+            TrackSettingChangedValue(oldSettings.EnableAnalytics, newSettings.EnableAnalytics, "EnableAnalytics");
         }
 
         private void TrackSettingsChanges(HttpsSettings oldSettings, HttpsSettings newSettings)
         {
-            TrackSettingChangedValue(oldSettings.decryptHttpsTraffic, newSettings.decryptHttpsTraffic, "DecryptHTTPs");
+            TrackSettingChangedValue(oldSettings.DecryptHttpsTraffic, newSettings.DecryptHttpsTraffic, "DecryptHTTPs");
         }
 
         private void TrackSettingsChanges(ConnectionsSettings oldSettings, ConnectionsSettings newSettings)
         {
-            TrackSettingChange(oldSettings.listenPort, newSettings.listenPort, "ListenPort");
-            TrackSettingChangedValue(oldSettings.registerAsSystemProxyOnStartup, newSettings.registerAsSystemProxyOnStartup, "RegisterAsSystemProxyOnStartup");
-            TrackSettingChangedValue(oldSettings.allowRemoteComputersToConnect, newSettings.allowRemoteComputersToConnect, "AllowRemoteComputersToConnect");
+            TrackSettingChange(oldSettings.ListenPort, newSettings.ListenPort, "ListenPort");
+            TrackSettingChangedValue(oldSettings.RegisterAsSystemProxyOnStartup, newSettings.RegisterAsSystemProxyOnStartup, "RegisterAsSystemProxyOnStartup");
+            TrackSettingChangedValue(oldSettings.AllowRemoteComputersToConnect, newSettings.AllowRemoteComputersToConnect, "AllowRemoteComputersToConnect");
         }
 
         private void TrackSettingsChanges(GatewaySettings oldSettings, GatewaySettings newSettings)
         {
-            TrackSettingChangedValue(oldSettings.mode, newSettings.mode, "GatewayMode");
-            TrackSettingChange(oldSettings.proxy, newSettings.proxy, "GatewayProxy");
-            TrackSettingChange(oldSettings.bypassList, newSettings.bypassList, "GatewayBypassList");
+            TrackSettingChangedValue(oldSettings.Mode, newSettings.Mode, "GatewayMode");
+            TrackSettingChange(oldSettings.Proxy, newSettings.Proxy, "GatewayProxy");
+            TrackSettingChange(oldSettings.BypassList, newSettings.BypassList, "GatewayBypassList");
         }
 
         private void TrackSettingsChanges(ToolbarSettings oldSettings, ToolbarSettings newSettings)
         {
-            TrackSettingChangedValue(oldSettings.decode, newSettings.decode, "Decode");
-            TrackSettingChangedValue(oldSettings.stream, newSettings.stream, "Stream");
+            TrackSettingChangedValue(oldSettings.Decode, newSettings.Decode, "Decode");
+            TrackSettingChangedValue(oldSettings.Stream, newSettings.Stream, "Stream");
         }
 
         private void TrackSettingsChanges(NotificationsSettings oldSettings, NotificationsSettings newSettings)
         {
-            TrackSettingChangedValue(oldSettings.isJoinAnalyticsNotificationAlreadyShown, newSettings.isJoinAnalyticsNotificationAlreadyShown, "IsJoinAnalyticsNotificationAlreadyShown");
+            TrackSettingChangedValue(oldSettings.IsJoinAnalyticsNotificationAlreadyShown, newSettings.IsJoinAnalyticsNotificationAlreadyShown, "IsJoinAnalyticsNotificationAlreadyShown");
         }
 
         /// <summary>

@@ -43,10 +43,10 @@ namespace Fiddler.WebUi.Services.Filters
         /// </summary>
         public void Initialize()
         {
-            uiFiltersPersister = new FilePersister<Dictionary<string, string>>(serializer, fileStorage, FileAbout.UIFilters);
+            uiFiltersPersister = new FilePersister<Dictionary<string, string>>(serializer, fileStorage, FileAbout.GridFilters);
             // Both persisters point at the same file; the legacy one reads the older format that
             // held a single string instead of a per-source map.
-            legacyUIFiltersPersister = new FilePersister<string>(serializer, fileStorage, FileAbout.UIFilters);
+            legacyUIFiltersPersister = new FilePersister<string>(serializer, fileStorage, FileAbout.GridFilters);
             advancedFiltersPersister = new FilePersister<Dictionary<string, AdvancedFilters>>(serializer, fileStorage, FileAbout.AdvancedFilters);
             legacyAdvancedFiltersPersister = new FilePersister<AdvancedFilters>(serializer, fileStorage, FileAbout.AdvancedFilters);
 

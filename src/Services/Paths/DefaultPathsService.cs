@@ -94,7 +94,7 @@ namespace Fiddler.WebUi.Services.Paths
         {
             switch (resource)
             {
-                case ExternalResource.GettingStartedDocumentation:
+                case ExternalResource.Documentation:
                     return "https://docs.vendor.example/fiddler-everywhere/introduction";
                 default:
                     throw new NotImplementedException();
@@ -113,7 +113,7 @@ namespace Fiddler.WebUi.Services.Paths
                 {
                     // Windows reads USERPROFILE; other platforms read HOME.
                     if (generalInformationService.OperatingSystemPlatform ==
-                        REFACTORING.OSPlatform.WIN)
+                        GeneralInformation.OperatingSystemPlatform.Windows)
                     {
                         userHomeDirectory = Environment.GetEnvironmentVariable("USERPROFILE");
                     }

@@ -3,7 +3,6 @@ using System.Collections.Immutable;
 using Fiddler.WebUi.Models.SessionProcessing;
 using Fiddler.WebUi.Models.Sessions;
 using Fiddler.WebUi.Services;
-using Fiddler.WebUi.Services.ServiceLocator;
 using Fiddler.WebUi.Store.States;
 using Kendo.Mvc.UI;
 using Microsoft.AspNetCore.Http;
