@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text;
 using System.Threading.Tasks;
-using Fiddler.WebUi.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -24,8 +23,7 @@ namespace Fiddler.WebUi.Tests
         public void StartSignsTheLocalUserInAndCreatesTheUserFolders()
         {
             host.CreateClient();
-            var email = $"{System.Environment.UserName.ToLowerInvariant()}@localhost";
-            var userFolder = Path.Combine(HostFixture.Home, ".fiddler", Utils.Sha256(email));
+            var userFolder = HostFixture.UserFolder;
 
             foreach (var folder in new[] { "Settings", "Filters", "AutoResponder", "Snapshots", "BackendCache", "ComposerCollections" })
             {
