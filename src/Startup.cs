@@ -8,6 +8,7 @@ using Fiddler.WebUi.Logging;
 using Fiddler.WebUi.Middlewares;
 using Fiddler.WebUi.Services;
 using Fiddler.WebUi.Services.Composer;
+using Fiddler.WebUi.Services.Core;
 using Fiddler.WebUi.Services.Interfaces;
 using Fiddler.WebUi.Services.NetworkInformation;
 using Fiddler.WebUi.Services.RelatedSessions;
@@ -71,6 +72,9 @@ namespace Fiddler.WebUi
             services.AddClientCommunication();
             services.AddSingleton<UsersService>();
             services.AddSingleton<ComposerCollectionsService>();
+            services.AddSingleton<RequestMetadataStreamingService>();
+            services.AddSingleton<SnippetsForCompositionService>();
+            services.AddSingleton<AttachmentsService>();
             services.AddSingleton<RelatedSessionsService>();
             services.AddSingleton<LiveSessionsRepository>();
             services.AddSingleton<SnapshotsRepository>();

@@ -11,13 +11,13 @@ namespace Fiddler.WebUi.Hubs
     public partial class FiddlerHub: Hub
     {
 /// <summary>
-/// Streams request-metadata updates to the client until the channel completes; ct is not passed to
-/// the wait, so a disconnect is only seen once the channel yields or closes.
+/// Streams request-metadata updates to the client until the channel completes or the client
+/// cancels, which also ends the wait.
 /// </summary>
 public async IAsyncEnumerable<DataUpdate<RequestMetadata?>> RequestMetadataUpdates(
                 [EnumeratorCancellation] CancellationToken ct)
         {
-            while (await requestMetadataStreamingService.RequestMetadataDataStream.WaitToReadAsync())
+            while (await requestMetadataStreamingService.RequestMetadataDataStream.WaitToReadAsync(ct))
             {
                 // Drain everything already buffered before waiting again, so bursts go out without
                 // extra awaits.
