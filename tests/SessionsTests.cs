@@ -1,13 +1,16 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Fiddler.WebUi.Services.RelatedSessions;
 using Fiddler.WebUi.Services.Sessions.SessionData;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -81,6 +84,29 @@ namespace Fiddler.WebUi.Tests
             Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"api/Sessions/{HostFixture.SnapshotId}/1/Response/Body")).StatusCode);
         }
 
+        [Fact]
+        public async Task RelatedSessionsFollowRefererRedirectsAndDuplicates()
+        {
+            using var server = new TestHttpServer();
+            var client = host.CreateClient();
+            var redirect = await Execute(client, $"GET {server.Url}redirect HTTP/1.1\r\nHost: {server.Authority}");
+            var target = await Execute(client, $"GET {server.Url}plain HTTP/1.1\r\nHost: {server.Authority}\r\nReferer: {server.Url}redirect");
+            var image = await Execute(client, $"GET {server.Url}gzip HTTP/1.1\r\nHost: {server.Authority}\r\nReferer: {server.Url}plain");
+            var again = await Execute(client, $"GET {server.Url}redirect HTTP/1.1\r\nHost: {server.Authority}");
+            var related = host.Services.GetRequiredService<RelatedSessionsService>();
+            var live = SessionDataService.LiveSessionsSourceId;
+
+            Assert.Equal(redirect, related.GetParentRequest(live, target).Id);
+            Assert.Equal(target, related.GetParentRequest(live, image).Id);
+            Assert.Equal(target, related.GetRedirectedSession(live, redirect).Id);
+            Assert.Equal(image, related.GetRedirectedSession(live, image).Id);
+            Assert.Equal(new[] { target }, related.GetChildRequests(live, redirect).Select(s => s.Id));
+            Assert.Equal(new[] { image }, related.GetChildRequests(live, target).Select(s => s.Id));
+            Assert.Equal(new[] { again }, related.GetDuplicateRequests(live, redirect).Select(s => s.Id));
+            Assert.Null(related.GetParentRequest(live, 9999));
+            Assert.Empty(related.GetChildRequests(live, 9999));
+        }
+
         private static async Task<int> Execute(HttpClient client, string header)
         {
             var body = new JObject { ["header"] = header }.ToString();
@@ -96,7 +122,7 @@ namespace Fiddler.WebUi.Tests
     }
 
     /// <summary>
-    /// A small HTTP server on 127.0.0.1 that answers /plain, /gzip and /big.
+    /// A small HTTP server on 127.0.0.1 that answers /plain, /gzip, /redirect (to /plain) and /big.
     /// </summary>
     internal sealed class TestHttpServer : IDisposable
     {
@@ -147,6 +173,11 @@ namespace Fiddler.WebUi.Tests
                         }
                         body = compressed.ToArray();
                         context.Response.AddHeader("Content-Encoding", "gzip");
+                        break;
+                    case "/redirect":
+                        context.Response.StatusCode = 302;
+                        context.Response.RedirectLocation = "/plain";
+                        body = Array.Empty<byte>();
                         break;
                     case "/big":
                         body = Encoding.UTF8.GetBytes(new string('x', BigBodyLength));
