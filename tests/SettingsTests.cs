@@ -136,6 +136,8 @@ namespace Fiddler.WebUi.Tests
                 await PostSettings(client, settings);
                 await Post(client, "api/Analytics/TrackFeature", "{ \"category\": \"Inspectors\", \"action\": \"Open\", \"label\": \"Raw\" }");
                 await Post(client, "api/Analytics/TrackFeatureValue", "{ \"category\": \"Grid\", \"action\": \"Rows\", \"value\": 42 }");
+                settings["toolbar"]["decode"] = !(bool)settings["toolbar"]["decode"];
+                await PostSettings(client, settings);
                 settings["general"]["enableAnalytics"] = false;
                 await PostSettings(client, settings);
                 await Post(client, "api/Analytics/TrackFeature", "{ \"category\": \"Inspectors\", \"action\": \"Closed\", \"label\": \"Raw\" }");
@@ -148,6 +150,7 @@ namespace Fiddler.WebUi.Tests
             var printed = output.ToString();
             Assert.Contains("Analytics: Inspectors Open Raw", printed);
             Assert.Contains("Analytics: Grid Rows 42", printed);
+            Assert.Contains($"Analytics: SettingChanged Decode {settings["toolbar"]["decode"]}", printed);
             Assert.DoesNotContain("Closed", printed);
         }
 
