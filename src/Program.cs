@@ -18,6 +18,13 @@ namespace Fiddler.WebUi
                 Environment.Exit(-1);
             }
 
+            // Ctrl+C stops the host gracefully, through the same token as a shutdown request.
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                ShutdownService.Instance.RequestShutdown();
+            };
+
             await CreateWebHostBuilder(args, customArgs)
                 .Build()
                 .RunAsync(ShutdownService.Instance.Token);

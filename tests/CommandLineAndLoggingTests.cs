@@ -1,4 +1,8 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Fiddler.WebUi.Logging;
 using Microsoft.Extensions.Logging;
@@ -31,6 +35,34 @@ namespace Fiddler.WebUi.Tests
             Assert.False(CommandLineArguments.TryParse(new[] { argument }, out var arguments, out var error));
             Assert.Null(arguments);
             Assert.Equal(expectedError, error);
+        }
+
+        [Fact]
+        public void CtrlCStopsTheStartedProgramGracefully()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var home = Directory.CreateTempSubdirectory().FullName;
+            var start = new ProcessStartInfo("dotnet", $"Fiddler.WebUi.dll --port={port} --logDirectory={home}")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["HOME"] = home;
+            using var program = Process.Start(start);
+            string line;
+            while ((line = program.StandardOutput.ReadLine()) != null && line != "Server ready")
+            {
+            }
+            Assert.Equal("Server ready", line);
+
+            Process.Start("kill", $"-INT {program.Id}").WaitForExit();
+            program.StandardOutput.ReadToEnd();
+
+            Assert.True(program.WaitForExit(20000));
+            Assert.Equal(0, program.ExitCode);
         }
 
         [Fact]
