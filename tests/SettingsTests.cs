@@ -103,17 +103,25 @@ namespace Fiddler.WebUi.Tests
         [Fact]
         public void CertificateWrittenWithTheMachinePasswordIsReadAndRewrittenWithout()
         {
-            var paths = host.Services.GetRequiredService<IPathsService>();
+            // The machine password of some folders holds a NUL, which PKCS#12 in .NET does not
+            // take: the test uses a folder whose password has none.
+            IPathsService paths;
+            SimpleCertificatePasswordProvider passwordProvider;
+            string password;
+            do
+            {
+                paths = new FolderPaths(System.IO.Directory.CreateTempSubdirectory().FullName);
+                passwordProvider = new SimpleCertificatePasswordProvider(paths, NullLogger<SimpleCertificatePasswordProvider>.Instance);
+                Assert.True(passwordProvider.TryGetPassword(out password));
+            }
+            while (password.Contains('\0'));
             var path = paths.GetPathTo(FileAbout.RootCertificate);
-            var passwordProvider = new SimpleCertificatePasswordProvider(paths, NullLogger<SimpleCertificatePasswordProvider>.Instance);
-            Assert.True(passwordProvider.TryGetPassword(out var password));
             var writer = new CertificateProvider();
             writer.CreateRootCertificate();
-            File.Delete(path);
             writer.WriteRootCertificateAndPrivateKeyToPkcs12File(path, password);
 
             var reader = new CertificateProvider();
-            var manager = new DefaultCertificateManager(null, reader, host.Services.GetRequiredService<IFileStorage>(), paths,
+            var manager = new DefaultCertificateManager(null, reader, new DefaultFileStorage(paths, NullLogger<DefaultFileStorage>.Instance), paths,
                 passwordProvider, NullLogger<DefaultCertificateManager>.Instance, null);
             manager.EnsureRootCertificate();
 
@@ -232,6 +240,26 @@ namespace Fiddler.WebUi.Tests
 
             Assert.Equal(2u, freshVersions[Versionable.Settings]);
             Assert.Equal(written, freshStorage.Read(FileAbout.AppSettings));
+        }
+
+        /// <summary>
+        /// Every path in one folder, for a certificate apart from the running program's.
+        /// </summary>
+        private class FolderPaths : IPathsService
+        {
+            private readonly string folder;
+
+            public FolderPaths(string folder) => this.folder = folder;
+
+            public string GetPathTo(FileAbout file) => Path.Combine(folder, "RootCertificate.p12");
+
+            public string GetPathTo(Services.Paths.Directory directory) => folder;
+
+            public string GetPathTo(ExternalResource externalResource) => null;
+
+            public void SetUserSpecificDirName(string uniqueId)
+            {
+            }
         }
 
         private static (IVersionsService, IFileStorage, SettingsConversionService) SettingsServicesForNewUser()
