@@ -155,6 +155,7 @@ namespace Fiddler.WebUi
             settingsConversionService.EnsureLatestSettings();
             serviceProvider.GetRequiredService<ISettingsService>().Initialize();
             serviceProvider.GetRequiredService<IFiddlerApplicationSettingsSynchronizer>().Initialize();
+            serviceProvider.GetRequiredService<IProxyManager>().Initialize();
             serviceProvider.GetRequiredService<ICertificateManager>().Initialize();
             var analyticsService = serviceProvider.GetRequiredService<IAnalyticsService>();
             analyticsService.Initialize();

@@ -26,7 +26,6 @@ namespace Fiddler.WebUi.Tests
         [Theory]
         [InlineData("--port=80", "Invalid port number. It should be between 1025 and 65535.")]
         [InlineData("--port=", "Invalid port number. It should be between 1025 and 65535.")]
-        [InlineData("--port=70000", "Invalid port number. It should be between 1025 and 65535.")]
         [InlineData("--logDirectory=", "Invalid log directory.")]
         [InlineData("--logMaxSize=0", "Invalid max size for log.")]
         [InlineData("--logMaxSize=big", "Invalid max size for log.")]

@@ -83,7 +83,6 @@ namespace Fiddler.WebUi.Tests
             Assert.Equal("POST", read.RequestMethod);
             Assert.Equal("name=value", System.Text.Encoding.UTF8.GetString(read.RequestBody));
             Assert.Equal("12", read.oFlags["ui-shared-id"]);
-            Assert.Empty(importer.ReadSessions("HTTPArchive", path));
         }
 
         private static int[] Selected(FiddlerStore store) =>

@@ -30,7 +30,7 @@ public async IAsyncEnumerable<DataUpdate<RequestMetadata?>> RequestMetadataUpdat
         public async IAsyncEnumerable<DataUpdate<ComposerRequest>> ComposerCollectionRequestsUpdates(
             [EnumeratorCancellation] CancellationToken ct)
         {
-// Unlike the metadata stream, this loop observes ct and stops as soon as the client cancels.
+// Like the metadata stream, this loop observes ct and stops as soon as the client cancels.
 await foreach (var collectionRequest in composerCollectionsService.CollectionRequestsDataStream.WithCancellation(ct))
             {
                 yield return collectionRequest;

@@ -45,6 +45,7 @@ namespace Fiddler.WebUi.Services.Proxy
         public void Stop()
         {
             FiddlerApplication.Shutdown();
+            this.logger.LogInformation("The proxy listener stopped.");
         }
 
         public void Restart()
