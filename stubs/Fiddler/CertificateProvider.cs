@@ -25,9 +25,9 @@ namespace Fiddler
     {
         /// <summary>
         /// The message of the <see cref="IOException"/> thrown when a PKCS#12 file cannot be read with
-        /// the given password.
+        /// the given password; the program matches it.
         /// </summary>
-        public const string WrongPasswordMessage = "PKCS12 key store MAC invalid - wrong password or corrupted file.";
+        private const string WrongPasswordMessage = "PKCS12 key store MAC invalid - wrong password or corrupted file.";
 
         private const string RootSubject = "CN=Debugging Proxy Root, O=Debugging Proxy, OU=Created locally";
 
@@ -109,15 +109,12 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// Forgets the root certificate when asked to; no other certificates are cached.
+        /// Forgets the root certificate; no other certificates are cached. Every caller passes
+        /// true for clearRootCertificate, which is not read.
         /// </summary>
         public bool ClearCertificateCache(bool clearRootCertificate)
         {
-            if (clearRootCertificate)
-            {
-                SetRoot(null);
-            }
-
+            SetRoot(null);
             return true;
         }
 

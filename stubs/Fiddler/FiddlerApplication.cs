@@ -1,7 +1,6 @@
 // Stand-in for the outside capture engine, written from the project's callers.
 
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Reflection;
 
@@ -35,16 +34,10 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// Marks the engine as listening on the port. Throws ArgumentOutOfRangeException for a
-        /// port outside 0-65535.
+        /// Marks the engine as listening on the port.
         /// </summary>
         public static void Startup(int port)
         {
-            if (port < IPEndPoint.MinPort || port > IPEndPoint.MaxPort)
-            {
-                throw new ArgumentOutOfRangeException(nameof(port), port, "The port must be between 0 and 65535.");
-            }
-
             lock (startLock)
             {
                 isStarted = true;
@@ -117,25 +110,17 @@ namespace Fiddler
     {
         public void ImportTranscoders(Assembly assembly)
         {
-            ArgumentNullException.ThrowIfNull(assembly);
             FiddlerApplication.Log.LogString($"Looked for transcoders in {assembly.GetName().Name}: none imported.");
         }
     }
 
     /// <summary>
-    /// Named engine preferences, kept in memory.
+    /// Named engine preferences. Nothing reads them back, so setting one only logs it.
     /// </summary>
     public class EnginePreferences
     {
-        private readonly Dictionary<string, bool> boolPrefs = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
-
         public void SetBoolPref(string name, bool value)
         {
-            lock (boolPrefs)
-            {
-                boolPrefs[name] = value;
-            }
-
             FiddlerApplication.Log.LogString($"Preference {name} set to {value}.");
         }
     }

@@ -16,7 +16,7 @@ namespace Fiddler
 
         /// <summary>
         /// Gets the first value of the named header, or an empty string when it is missing. Setting
-        /// replaces every value of the header; setting null removes it.
+        /// replaces every value of the header with one, in the place of the first.
         /// </summary>
         public string this[string name]
         {
@@ -32,15 +32,10 @@ namespace Fiddler
 
                 return string.Empty;
             }
-            set
+            internal set
             {
                 int index = items.FindIndex(item => string.Equals(item.Key, name, StringComparison.OrdinalIgnoreCase));
                 Remove(name);
-                if (value == null)
-                {
-                    return;
-                }
-
                 var item = new KeyValuePair<string, string>(name, value);
                 if (index < 0)
                 {
@@ -54,15 +49,15 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// True when a header with this name has exactly this value.
+        /// True when a header with this name has this value, compared without regard to letter
+        /// case: every caller asks for that with ignoreCase, which is not read.
         /// </summary>
         public bool ExistsAndEquals(string name, string value, bool ignoreCase)
         {
-            StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             foreach (KeyValuePair<string, string> item in items)
             {
                 if (string.Equals(item.Key, name, StringComparison.OrdinalIgnoreCase) &&
-                    string.Equals(item.Value, value, comparison))
+                    string.Equals(item.Value, value, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -72,12 +67,13 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// The headers as text, one "Name: value" line each ending in CRLF, optionally after the
-        /// request or status line and followed by the empty line that ends a header block.
+        /// The headers as text, one "Name: value" line each ending in CRLF, after the request or
+        /// status line and optionally followed by the empty line that ends a header block. Every
+        /// caller asks for the first line with prependFirstLine, which is not read.
         /// </summary>
         public string ToString(bool prependFirstLine, bool appendEmptyLine)
         {
-            return Format(prependFirstLine ? GetFirstLine() : null, appendEmptyLine);
+            return Format(GetFirstLine(), appendEmptyLine);
         }
 
         internal abstract string GetFirstLine();
@@ -111,11 +107,7 @@ namespace Fiddler
         internal string Format(string firstLine, bool appendEmptyLine)
         {
             var text = new StringBuilder();
-            if (firstLine != null)
-            {
-                text.Append(firstLine).Append("\r\n");
-            }
-
+            text.Append(firstLine).Append("\r\n");
             foreach (KeyValuePair<string, string> item in items)
             {
                 text.Append(item.Key).Append(": ").Append(item.Value).Append("\r\n");
@@ -143,18 +135,13 @@ namespace Fiddler
         public string HttpVersion { get; internal set; } = "HTTP/1.1";
 
         /// <summary>
-        /// Like ToString(bool, bool), with the request line's target written as the full URL or
-        /// as the path only.
+        /// Like ToString(bool, bool), with the request line's target written as the full URL.
+        /// Every caller asks for the request line and the full URL, so prependFirstLine and
+        /// includeProtocolAndHostInPath are not read.
         /// </summary>
         public string ToString(bool prependFirstLine, bool appendEmptyLine, bool includeProtocolAndHostInPath)
         {
-            if (!prependFirstLine)
-            {
-                return Format(null, appendEmptyLine);
-            }
-
-            string target = includeProtocolAndHostInPath ? GetFullUrl() : GetPathAndQuery();
-            return Format($"{Method} {target} {HttpVersion}", appendEmptyLine);
+            return Format($"{Method} {GetFullUrl()} {HttpVersion}", appendEmptyLine);
         }
 
         internal override string GetFirstLine()
@@ -180,16 +167,6 @@ namespace Fiddler
             }
 
             return "http://" + host + RequestPath;
-        }
-
-        private string GetPathAndQuery()
-        {
-            if (IsAbsoluteUrl(RequestPath) && Uri.TryCreate(RequestPath, UriKind.Absolute, out Uri uri))
-            {
-                return uri.PathAndQuery;
-            }
-
-            return RequestPath;
         }
 
         private static bool IsAbsoluteUrl(string target)

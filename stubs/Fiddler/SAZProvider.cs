@@ -20,14 +20,6 @@ namespace Fiddler
     /// </summary>
     public interface ISAZProvider
     {
-        bool SupportsEncryption { get; }
-
-        /// <summary>
-        /// True when archives should be written to a local temporary file first and copied to
-        /// their target when complete.
-        /// </summary>
-        bool BufferLocally { get; }
-
         ISAZWriter CreateSAZ(string archivePath);
 
         ISAZReader LoadSAZ(string archivePath);
@@ -35,39 +27,19 @@ namespace Fiddler
 
     public interface ISAZWriter
     {
-        string Comment { set; }
-
-        string Filename { get; }
-
-        string EncryptionStrength { get; }
-
-        string EncryptionMethod { get; }
-
         void AddFile(string sFilename, SAZWriterDelegate oSWD);
 
         bool CompleteArchive();
-
-        bool SetPassword(string sPassword);
     }
 
     public interface ISAZReader
     {
-        string Comment { get; set; }
-
-        string Filename { get; }
-
-        string EncryptionStrength { get; }
-
-        string EncryptionMethod { get; }
-
         void Close();
 
         /// <summary>
         /// Null when the archive has no such entry.
         /// </summary>
         byte[] GetFileBytes(string sFilename);
-
-        Stream GetFileStream(string sFilename);
 
         string[] GetRequestFileList();
     }

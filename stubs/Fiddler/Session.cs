@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
@@ -20,8 +19,6 @@ namespace Fiddler
     /// </summary>
     public class Session
     {
-        private const string ProcessInfoFlag = "x-ProcessInfo";
-
         private static int lastId;
 
         // No proxy, no automatic decompression and no redirects: the response is kept as the
@@ -35,7 +32,6 @@ namespace Fiddler
         });
 
         private SessionStates currentState = SessionStates.Created;
-        private SessionFlags bitFlags;
 
         /// <summary>
         /// Raised when ExecuteAsync has given a session its id, before the request is sent.
@@ -55,7 +51,7 @@ namespace Fiddler
         /// </summary>
         public Session(ClientRequest request, ServerResponse response)
         {
-            oRequest = request ?? throw new ArgumentNullException(nameof(request));
+            oRequest = request;
             oResponse = response ?? new ServerResponse();
         }
 
@@ -112,28 +108,19 @@ namespace Fiddler
 
         public byte[] ResponseBody => oResponse.Body;
 
+        /// <summary>
+        /// Does nothing: nothing reads a session's bit flags, so the stand-in keeps none.
+        /// </summary>
         public void SetBitFlag(SessionFlags flag, bool isSet)
         {
-            bitFlags = isSet ? bitFlags | flag : bitFlags & ~flag;
         }
 
         /// <summary>
-        /// Copies the process information flag from the given session; without one, the session
-        /// is attributed to this process.
+        /// Does nothing: nothing reads which process a session came from, so the stand-in records
+        /// none. The program's one call passes null.
         /// </summary>
         public void propagateProcessInfo(Session sourceSession)
         {
-            if (sourceSession != null)
-            {
-                if (sourceSession.oFlags.TryGetValue(ProcessInfoFlag, out string processInfo))
-                {
-                    oFlags[ProcessInfoFlag] = processInfo;
-                }
-
-                return;
-            }
-
-            oFlags[ProcessInfoFlag] = $"{Process.GetCurrentProcess().ProcessName}:{Environment.ProcessId}";
         }
 
         /// <summary>
@@ -161,11 +148,10 @@ namespace Fiddler
         /// Gives the session a new id, raises SessionCreated and sends the request directly to its
         /// host. The response headers, body and code are filled in and the state ends in Done; on
         /// failure the session gets a 502 response and ends in Aborted. Never throws for a failed
-        /// request.
+        /// request. The program passes no cancellation token, so the request is not cancellable.
         /// </summary>
         public async Task ExecuteAsync(CancellationToken? cancellationToken)
         {
-            CancellationToken token = cancellationToken ?? CancellationToken.None;
             id = NextId();
             FiddlerApplication.Log.LogString($"Session {id}: executing {RequestMethod} {fullUrl}");
             SessionCreated?.Invoke(this, this);
@@ -174,13 +160,13 @@ namespace Fiddler
             {
                 state = SessionStates.SendingRequest;
                 using (HttpRequestMessage request = CreateRequestMessage())
-                using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token))
+                using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                 {
                     state = SessionStates.ReadingResponse;
                     oResponse.headers = CreateResponseHeaders(response);
                     SessionFieldChanged?.Invoke(this, this);
 
-                    byte[] body = await response.Content.ReadAsByteArrayAsync(token);
+                    byte[] body = await response.Content.ReadAsByteArrayAsync();
                     // The client has already removed the chunk framing; it is put back so the
                     // body matches the Transfer-Encoding header that is kept.
                     oResponse.Body = oResponse.headers.ValueContains("Transfer-Encoding", "chunked") ? AddChunking(body) : body;
@@ -201,8 +187,8 @@ namespace Fiddler
         /// <summary>
         /// Removes chunked transfer-encoding and gzip, deflate or br content-encoding from the
         /// response body, dropping those headers and setting Content-Length. On a decoding error
-        /// the response is left unchanged: with silent the error is logged and false returned,
-        /// otherwise it is thrown.
+        /// the response is left unchanged, the error logged and false returned; every caller asks
+        /// for this with silent, so it is not thrown.
         /// </summary>
         public bool utilDecodeResponse(bool silent)
         {
@@ -233,7 +219,7 @@ namespace Fiddler
                     body = Decompress(body, encodings[i]);
                 }
             }
-            catch (Exception exception) when (silent && (exception is InvalidDataException || exception is NotSupportedException))
+            catch (Exception exception) when (exception is InvalidDataException || exception is NotSupportedException)
             {
                 FiddlerApplication.Log.LogString($"Session {id}: the response could not be decoded: {exception.Message}");
                 return false;

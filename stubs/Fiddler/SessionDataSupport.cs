@@ -1,6 +1,6 @@
 // Stand-in for the outside capture engine: the transcoders' import and export, which the
 // program's importer and exporter call for every format but the default one, and a copy of a
-// session's messages, which the raw inspector decodes so that the session itself stays as captured.
+// session's response, which the raw inspector decodes so that the session itself stays as captured.
 
 using System;
 using System.Collections.Generic;
@@ -31,20 +31,13 @@ namespace Fiddler
     public static class SessionCopyExtensions
     {
         /// <summary>
-        /// A new session with copies of the request and response headers and the same bodies; it
-        /// has no id and no flags, and changing it, for example with utilDecodeResponse, leaves
-        /// the original session as it is.
+        /// A new session with the same request, a copy of the response headers and the same
+        /// response body; it has no id and no flags, and changing its response, for example with
+        /// utilDecodeResponse, leaves the original session's response as it is. The request is
+        /// shared, since nothing changes it.
         /// </summary>
         public static Session CopyMessages(this Session session)
         {
-            var requestHeaders = new HTTPRequestHeaders
-            {
-                Method = session.oRequest.headers.Method,
-                RequestPath = session.oRequest.headers.RequestPath,
-                HttpVersion = session.oRequest.headers.HttpVersion
-            };
-            CopyHeaderLines(session.oRequest.headers, requestHeaders);
-
             HTTPResponseHeaders responseHeaders = null;
             if (session.oResponse.headers != null)
             {
@@ -58,7 +51,7 @@ namespace Fiddler
             }
 
             return new Session(
-                new ClientRequest { headers = requestHeaders, Body = session.oRequest.Body },
+                session.oRequest,
                 new ServerResponse { headers = responseHeaders, Body = session.oResponse.Body });
         }
 

@@ -15,12 +15,11 @@ namespace Fiddler
     }
 
     /// <summary>
-    /// Marks set on a session with Session.SetBitFlag.
+    /// Marks handed to Session.SetBitFlag, which keeps none of them.
     /// </summary>
     [System.Flags]
     public enum SessionFlags
     {
-        None = 0,
         RequestGeneratedByFiddler = 1
     }
 

@@ -46,25 +46,20 @@ namespace Fiddler
 
         /// <summary>
         /// The text before the first occurrence of the character, or the whole text when it does
-        /// not occur. Null stays null.
+        /// not occur.
         /// </summary>
         public static string TrimAfter(this string text, char character)
         {
-            if (text == null)
-            {
-                return null;
-            }
-
             int index = text.IndexOf(character);
             return index < 0 ? text : text.Substring(0, index);
         }
 
         /// <summary>
-        /// Ordinal, case-insensitive StartsWith; false for null text.
+        /// Ordinal, case-insensitive StartsWith.
         /// </summary>
         public static bool OICStartsWith(this string text, string prefix)
         {
-            return text != null && text.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
+            return text.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
         }
 
         public static bool HasHeaders(ClientRequest request)
@@ -87,51 +82,23 @@ namespace Fiddler
         /// <summary>
         /// Writes the sessions into an archive at path, replacing any file there: for session N
         /// (from 1) raw/N_c.txt holds the request, raw/N_s.txt the response (empty when there is
-        /// none) and raw/N_m.xml the flags. A password needs a provider that supports encryption.
-        /// When verbose, the engine log gets a line naming the archive.
+        /// none) and raw/N_m.xml the flags, and the engine log gets a line naming the archive. The
+        /// password and verbose are not read: every caller passes no password and verbose.
         /// </summary>
         public static void WriteSessionArchive(string path, Session[] sessions, string password, bool verbose)
         {
-            ISAZProvider provider = GetProvider();
-            bool encrypt = !string.IsNullOrEmpty(password);
-            if (encrypt && !provider.SupportsEncryption)
-            {
-                throw new NotSupportedException("The archive provider cannot encrypt archives.");
-            }
-
-            string target = provider.BufferLocally ? Path.GetTempFileName() : path;
-            ISAZWriter writer = provider.CreateSAZ(target);
-            if (encrypt && !writer.SetPassword(password))
-            {
-                writer.CompleteArchive();
-                throw new NotSupportedException("The archive provider refused the password.");
-            }
-
-            string numberFormat = "D" + sessions.Length.ToString().Length;
+            ISAZWriter writer = FiddlerApplication.oSAZProvider.CreateSAZ(path);
             for (int i = 0; i < sessions.Length; i++)
             {
                 Session session = sessions[i];
-                string prefix = "raw/" + (i + 1).ToString(numberFormat);
+                string prefix = "raw/" + (i + 1);
                 writer.AddFile(prefix + "_c.txt", stream => WriteMessage(stream, session.RequestHeaders, session.RequestBody));
                 writer.AddFile(prefix + "_s.txt", stream => WriteMessage(stream, session.ResponseHeaders, session.ResponseBody));
                 writer.AddFile(prefix + "_m.xml", stream => WriteFlags(stream, session.oFlags));
             }
 
-            if (!writer.CompleteArchive())
-            {
-                throw new IOException($"The archive {path} could not be completed.");
-            }
-
-            if (provider.BufferLocally)
-            {
-                File.Copy(target, path, true);
-                File.Delete(target);
-            }
-
-            if (verbose)
-            {
-                FiddlerApplication.Log.LogString($"Wrote {sessions.Length} sessions to {path}.");
-            }
+            writer.CompleteArchive();
+            FiddlerApplication.Log.LogString($"Wrote {sessions.Length} sessions to {path}.");
         }
 
         /// <summary>
@@ -140,7 +107,7 @@ namespace Fiddler
         /// </summary>
         public static Session[] ReadSessionArchive(string path)
         {
-            ISAZReader reader = GetProvider().LoadSAZ(path);
+            ISAZReader reader = FiddlerApplication.oSAZProvider.LoadSAZ(path);
             try
             {
                 var sessions = new List<Session>();
@@ -163,12 +130,6 @@ namespace Fiddler
             {
                 reader.Close();
             }
-        }
-
-        private static ISAZProvider GetProvider()
-        {
-            return FiddlerApplication.oSAZProvider
-                ?? throw new InvalidOperationException("FiddlerApplication.oSAZProvider is not set.");
         }
 
         private static void WriteMessage(Stream stream, HTTPHeaders headers, byte[] body)

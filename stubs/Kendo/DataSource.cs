@@ -1,6 +1,5 @@
 // Stand-in for the outside grid data library: the grid's request (paging, sorts, filters) and its result.
 
-using System.Collections;
 using System.Collections.Generic;
 using Kendo.Mvc;
 
@@ -19,15 +18,6 @@ namespace Kendo.Mvc.UI
 
     public class DataSourceResult
     {
-        /// <summary>
-        /// The items of the requested page.
-        /// </summary>
-        public IEnumerable Data { get; set; }
-
-        /// <summary>
-        /// The number of items that passed the filters, over all pages.
-        /// </summary>
-        public int Total { get; set; }
     }
 
     /// <summary>

@@ -51,17 +51,6 @@ namespace Kendo.Mvc
     /// </summary>
     public class FilterDescriptor : IFilterDescriptor
     {
-        public FilterDescriptor()
-        {
-        }
-
-        public FilterDescriptor(string member, FilterOperator filterOperator, object value)
-        {
-            Member = member;
-            Operator = filterOperator;
-            Value = value;
-        }
-
         public string Member { get; set; }
 
         public FilterOperator Operator { get; set; }
@@ -90,17 +79,16 @@ namespace Kendo.Mvc
 
         public void Deserialize(string source)
         {
-            string text = (source ?? string.Empty).Trim();
-            int dash = text.LastIndexOf('-');
+            int dash = source.LastIndexOf('-');
             if (dash < 0)
             {
-                Member = text;
+                Member = source;
                 SortDirection = ListSortDirection.Ascending;
                 return;
             }
 
-            Member = text.Substring(0, dash);
-            SortDirection = text.Substring(dash + 1).Equals("desc", System.StringComparison.OrdinalIgnoreCase)
+            Member = source.Substring(0, dash);
+            SortDirection = source.Substring(dash + 1).Equals("desc", System.StringComparison.OrdinalIgnoreCase)
                 ? ListSortDirection.Descending
                 : ListSortDirection.Ascending;
         }

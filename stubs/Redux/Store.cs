@@ -1,8 +1,5 @@
 // Stand-in for the outside state container library: actions, a reducer and a store that holds one state.
 
-using System;
-using System.Collections.Generic;
-
 namespace Redux
 {
     /// <summary>
@@ -19,19 +16,17 @@ namespace Redux
 
     /// <summary>
     /// Holds the state and replaces it with the reducer's result on each dispatch. Dispatches run one at
-    /// a time under a lock; subscribers get the current state when they subscribe and each new state
-    /// after every dispatch, in dispatch order, on the dispatching thread.
+    /// a time under a lock.
     /// </summary>
-    public class Store<TState> : IObservable<TState>
+    public class Store<TState>
     {
         private readonly object syncRoot = new object();
         private readonly Reducer<TState> reducer;
-        private readonly List<IObserver<TState>> observers = new List<IObserver<TState>>();
         private TState state;
 
         public Store(Reducer<TState> reducer, TState initialState)
         {
-            this.reducer = reducer ?? throw new ArgumentNullException(nameof(reducer));
+            this.reducer = reducer;
             this.state = initialState;
         }
 
@@ -40,10 +35,6 @@ namespace Redux
             lock (syncRoot)
             {
                 state = reducer(state, action);
-                foreach (IObserver<TState> observer in observers.ToArray())
-                {
-                    observer.OnNext(state);
-                }
             }
 
             return action;
@@ -54,48 +45,6 @@ namespace Redux
             lock (syncRoot)
             {
                 return state;
-            }
-        }
-
-        public IDisposable Subscribe(IObserver<TState> observer)
-        {
-            if (observer == null)
-            {
-                throw new ArgumentNullException(nameof(observer));
-            }
-
-            lock (syncRoot)
-            {
-                observers.Add(observer);
-                observer.OnNext(state);
-            }
-
-            return new Subscription(this, observer);
-        }
-
-        private void Unsubscribe(IObserver<TState> observer)
-        {
-            lock (syncRoot)
-            {
-                observers.Remove(observer);
-            }
-        }
-
-        private class Subscription : IDisposable
-        {
-            private Store<TState> store;
-            private readonly IObserver<TState> observer;
-
-            public Subscription(Store<TState> store, IObserver<TState> observer)
-            {
-                this.store = store;
-                this.observer = observer;
-            }
-
-            public void Dispose()
-            {
-                store?.Unsubscribe(observer);
-                store = null;
             }
         }
     }
