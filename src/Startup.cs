@@ -126,6 +126,8 @@ namespace Fiddler.WebUi
             app.UseShutdownRequestHandler();
 
             app.UseRouting();
+            // Between routing and the endpoints, so the policy applies to the controllers and the hub.
+            app.UseCors("CorsPolicy");
             app.UseEndpoints(endpoints =>
             {
                 endpoints.MapControllerRoute(
@@ -136,9 +138,9 @@ namespace Fiddler.WebUi
             });
 
             app.UseWebSockets();
-            app.Map("/ws/uiState", (buider) => buider.UseMiddleware<UIStateMiddleware>());
-
-            app.UseCors("CorsPolicy");
+            // A middleware instance, and so a send queue, for each connection: each window gets its own messages.
+            app.Map("/ws/uiState", (buider) => buider.Use(next => context =>
+                ActivatorUtilities.CreateInstance<UIStateMiddleware>(app.ApplicationServices, next).Invoke(context)));
         }
 
         private void ConfigureCustomStartupCode(IServiceProvider serviceProvider)

@@ -6,12 +6,14 @@ using System.Net;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Net.WebSockets;
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using Fiddler.WebUi.Services.NetworkInformation;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
@@ -140,26 +142,42 @@ namespace Fiddler.WebUi.Tests
         }
 
         [Fact]
-        public async Task UiStateSocketStartsWithTheNetworkInformation()
+        public async Task UiStateSocketsEachStartWithTheNetworkInformationAndStopListeningWhenGone()
         {
+            var handlers = typeof(NetworkInformationService).GetField(nameof(NetworkInformationService.NetworkAvailabilityUpdate), BindingFlags.NonPublic | BindingFlags.Instance);
+            int Listening() => ((Delegate)handlers.GetValue(NetworkInformationService.Instance))?.GetInvocationList().Length ?? 0;
+            int before = Listening();
             using var timeout = new CancellationTokenSource(Timeout);
-            using var socket = await host.Server.CreateWebSocketClient().ConnectAsync(new Uri("ws://localhost/ws/uiState"), timeout.Token);
-
-            using var text = new MemoryStream();
-            var buffer = new byte[4096];
-            WebSocketReceiveResult received;
-            do
+            // Two windows at once: each gets its own first message.
+            using var windowsGone = new CancellationTokenSource();
+            for (int window = 0; window < 2; window++)
             {
-                received = await socket.ReceiveAsync(buffer, timeout.Token);
-                text.Write(buffer, 0, received.Count);
-            } while (!received.EndOfMessage);
+                using var socket = await host.Server.CreateWebSocketClient().ConnectAsync(new Uri("ws://localhost/ws/uiState"), windowsGone.Token);
 
-            Assert.Equal(WebSocketMessageType.Text, received.MessageType);
-            var message = JObject.Parse(Encoding.UTF8.GetString(text.ToArray()));
-            Assert.Equal(4, (int)message["Type"]); // InitialNetworkInformation
-            var available = NetworkInterface.GetIsNetworkAvailable();
-            Assert.Equal(available, (bool)message["payload"]["isNetworkAvailable"]);
-            Assert.Equal(available ? Dns.GetHostName() : null, (string)message["payload"]["hostName"]);
+                using var text = new MemoryStream();
+                var buffer = new byte[4096];
+                WebSocketReceiveResult received;
+                do
+                {
+                    received = await socket.ReceiveAsync(buffer, timeout.Token);
+                    text.Write(buffer, 0, received.Count);
+                } while (!received.EndOfMessage);
+
+                Assert.Equal(WebSocketMessageType.Text, received.MessageType);
+                var message = JObject.Parse(Encoding.UTF8.GetString(text.ToArray()));
+                Assert.Equal(4, (int)message["Type"]); // InitialNetworkInformation
+                var available = NetworkInterface.GetIsNetworkAvailable();
+                Assert.Equal(available, (bool)message["payload"]["isNetworkAvailable"]);
+                Assert.Equal(available ? Dns.GetHostName() : null, (string)message["payload"]["hostName"]);
+            }
+            Assert.Equal(before + 2, Listening());
+
+            // Closed windows stop listening for network changes, though no change came.
+            windowsGone.Cancel();
+            while (Listening() != before)
+            {
+                await Task.Delay(50, timeout.Token);
+            }
         }
 
         [Fact]

@@ -40,7 +40,11 @@ namespace Fiddler.WebUi.Tests
         {
             var client = host.CreateClient();
 
-            var defaultFormat = JObject.Parse(await client.GetStringAsync("api/SessionUtilities/DefaultSessionStorageFormat"));
+            // The page may come from another origin, and may read the answer.
+            var request = new HttpRequestMessage(HttpMethod.Get, "api/SessionUtilities/DefaultSessionStorageFormat") { Headers = { { "Origin", "http://page.example" } } };
+            var response = await client.SendAsync(request);
+            Assert.Equal("*", Assert.Single(response.Headers.GetValues("Access-Control-Allow-Origin")));
+            var defaultFormat = JObject.Parse(await response.Content.ReadAsStringAsync());
             Assert.Equal("SAZ", (string)defaultFormat["formatName"]);
             Assert.Equal(new[] { "saz" }, defaultFormat["formatFileExtensions"].Values<string>());
 

@@ -12,6 +12,11 @@ namespace Fiddler.WebUi.Controllers
     {
         private readonly ISettingsService settingsService;
 
+        /// <summary>
+        /// Held while a toggle reads, flips and writes back the settings.
+        /// </summary>
+        private static readonly object toggleLock = new object();
+
         public SettingsController(ISettingsService settingsService)
         {
             this.settingsService = settingsService;
@@ -41,32 +46,41 @@ namespace Fiddler.WebUi.Controllers
         [HttpPost("ToggleDecode")]
         public IActionResult ToggleDecode()
         {
-            // The toggles read, flip and write back the whole settings object, so two concurrent
-            // toggles can read the same value and one flip can be lost.
-            var settings = this.settingsService.Get();
-            settings.Toolbar.Decode = !settings.Toolbar.Decode;
+            // The toggles read, flip and write back the whole settings object under one lock, so
+            // two concurrent toggles cannot read the same value.
+            lock (toggleLock)
+            {
+                var settings = this.settingsService.Get();
+                settings.Toolbar.Decode = !settings.Toolbar.Decode;
 
-            // Reuses Set, so a settings object that fails validation makes the toggle fail with
-            // 400 too.
-            return this.Set(settings);
+                // Reuses Set, so a settings object that fails validation makes the toggle fail with
+                // 400 too.
+                return this.Set(settings);
+            }
         }
 
         [HttpPost("ToggleStream")]
         public IActionResult ToggleStream()
         {
-            var settings = this.settingsService.Get();
-            settings.Toolbar.Stream = !settings.Toolbar.Stream;
+            lock (toggleLock)
+            {
+                var settings = this.settingsService.Get();
+                settings.Toolbar.Stream = !settings.Toolbar.Stream;
 
-            return this.Set(settings);
+                return this.Set(settings);
+            }
         }
 
         [HttpPost("SetCertificateWarningShown")]
         public IActionResult SetCertificateWarningShown()
         {
-            var settings = this.settingsService.Get();
-            settings.Notifications.CertificateWarningShown = true;
+            lock (toggleLock)
+            {
+                var settings = this.settingsService.Get();
+                settings.Notifications.CertificateWarningShown = true;
 
-            return this.Set(settings);
+                return this.Set(settings);
+            }
         }
     }
 }

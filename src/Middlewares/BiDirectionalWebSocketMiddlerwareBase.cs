@@ -40,10 +40,9 @@ namespace Fiddler.WebUi.Middlewares
         /// </summary>
         protected void ReceiveSocketData(IWebSocket webSocket)
         {
-            // The new Task wraps an async lambda, so Start only runs it up to its first await. No
-            // caller can await the whole loop, and an exception inside the lambda is not observed
-            // by anyone.
-            var t = new Task(async () =>
+            // The loop runs as a task of its own that no caller awaits. An exception from a message
+            // ends the loop and stays in that task, instead of being thrown on the thread pool.
+            _ = Task.Run(async () =>
             {
                 while (true)
                 {
@@ -69,7 +68,6 @@ namespace Fiddler.WebUi.Middlewares
                     HandleReceivedData(decodedInput);
                 }
             });
-            t.Start();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Fiddler.WebUi.Models;
 using Fiddler.WebUi.Services.WebSockets;
@@ -15,6 +16,7 @@ namespace Fiddler.WebUi.Middlewares
     internal class ClientCommunicationMiddleware : BiDirectionalWebSocketMiddlerwareBase, ICommunicationChannel<object, string>
     {
         private readonly IClientCommunicationService clientCommunicationService;
+        private int openConnections;
 
         public ClientCommunicationMiddleware(
             RequestDelegate next,
@@ -42,16 +44,25 @@ namespace Fiddler.WebUi.Middlewares
 
         /// <summary>
         /// Receiving starts without waiting. The channel stays registered until the sending loop
-        /// ends, then is cleared. A second connection would take over the channel.
+        /// of the last open connection ends, then is cleared. Connections share the channel.
         /// </summary>
         protected override async Task Invoke(IWebSocket webSocket)
         {
+            Interlocked.Increment(ref this.openConnections);
             this.clientCommunicationService.CommunicationChannel = this;
 
-            ReceiveSocketData(webSocket);
-            await SendWebSocketData(webSocket);
-
-            this.clientCommunicationService.CommunicationChannel = null;
+            try
+            {
+                ReceiveSocketData(webSocket);
+                await SendWebSocketData(webSocket);
+            }
+            finally
+            {
+                if (Interlocked.Decrement(ref this.openConnections) == 0)
+                {
+                    this.clientCommunicationService.CommunicationChannel = null;
+                }
+            }
         }
     }
 }

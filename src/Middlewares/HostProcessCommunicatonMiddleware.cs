@@ -52,10 +52,15 @@ namespace Fiddler.WebUi.Middlewares
             // afterwards avoids acting on a closed socket.
             this.clientCommunicationService.Received += this.OnClientMessageReceived;
 
-            ReceiveSocketData(webSocket);
-            await SendWebSocketData(webSocket);
-
-            this.clientCommunicationService.Received -= this.OnClientMessageReceived;
+            try
+            {
+                ReceiveSocketData(webSocket);
+                await SendWebSocketData(webSocket);
+            }
+            finally
+            {
+                this.clientCommunicationService.Received -= this.OnClientMessageReceived;
+            }
         }
 
         private void HandleReceivedMessage(MessageWithPayload<string> message)

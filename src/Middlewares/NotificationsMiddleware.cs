@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Fiddler.WebUi.Models;
 using Fiddler.WebUi.Models.Notifications;
@@ -15,6 +16,7 @@ namespace Fiddler.WebUi.Middlewares
     internal class NotificationsMiddleware : BiDirectionalWebSocketMiddlerwareBase, ICommunicationChannel<ShowNotificationPayload, NotificationResultPayload>
     {
         private readonly INotificationsService notificationsService;
+        private int openConnections;
 
         public NotificationsMiddleware(
             RequestDelegate next,
@@ -41,17 +43,26 @@ namespace Fiddler.WebUi.Middlewares
         }
 
         /// <summary>
-        /// Clearing the channel on disconnect sends later notifications to the buffer instead of a
-        /// closed socket.
+        /// Clearing the channel when the last socket disconnects sends later notifications to the
+        /// buffer instead of a closed socket.
         /// </summary>
         protected override async Task Invoke(IWebSocket webSocket)
         {
+            Interlocked.Increment(ref this.openConnections);
             this.notificationsService.CommunicationChannel = this;
 
-            ReceiveSocketData(webSocket);
-            await SendWebSocketData(webSocket);
-
-            this.notificationsService.CommunicationChannel = null;
+            try
+            {
+                ReceiveSocketData(webSocket);
+                await SendWebSocketData(webSocket);
+            }
+            finally
+            {
+                if (Interlocked.Decrement(ref this.openConnections) == 0)
+                {
+                    this.notificationsService.CommunicationChannel = null;
+                }
+            }
         }
     }
 }

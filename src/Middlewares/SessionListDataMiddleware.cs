@@ -115,14 +115,19 @@ namespace Fiddler.WebUi.Middlewares
                 }
             );
 
-            // Not awaited, so receiving runs alongside the send loop below.
-            ReceiveSocketData(webSocket);
+            try
+            {
+                // Not awaited, so receiving runs alongside the send loop below.
+                ReceiveSocketData(webSocket);
 
-            await SendWebSocketData(webSocket);
-
-            // Runs only after the send loop finishes, which stops further callbacks to this
-            // socket.
-            await sessionDataService.Unsubscribe(subscriptionId);
+                await SendWebSocketData(webSocket);
+            }
+            finally
+            {
+                // Runs once the send loop finishes or throws, which stops further callbacks to
+                // this socket.
+                await sessionDataService.Unsubscribe(subscriptionId);
+            }
         }
     }
 

@@ -38,12 +38,17 @@ namespace Fiddler.WebUi.Middlewares
             // socket ends. Otherwise events would keep calling into a closed connection.
             NetworkInformationService.Instance.HostAddressesUpdate += this.OnHostAddressesUpdate;
 
-            // Start sending socket data
-            await SendWebSocketData(webSocket);
-
-            // Unlisten/unsubscribe to session-specific updates
-            NetworkInformationService.Instance.HostAddressesUpdate -= this.OnHostAddressesUpdate;
-            NetworkInformationService.Instance.NetworkAvailabilityUpdate -= this.OnNetworkAvailabilityUpdate;
+            try
+            {
+                // Start sending socket data
+                await SendWebSocketData(webSocket);
+            }
+            finally
+            {
+                // Unlisten/unsubscribe to session-specific updates
+                NetworkInformationService.Instance.HostAddressesUpdate -= this.OnHostAddressesUpdate;
+                NetworkInformationService.Instance.NetworkAvailabilityUpdate -= this.OnNetworkAvailabilityUpdate;
+            }
         }
 
         private void SendInitialNetworkInformation(Models.NetworkInformation networkInfo)

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Threading;
 using System.Threading.Tasks;
 using Fiddler.WebUi.Services.WebSockets;
 using Microsoft.AspNetCore.Http;
@@ -26,6 +27,11 @@ internal abstract class WebSocketMiddlewareBase
     /// Unbounded, so Send never blocks; Take in SendWebSocketData blocks until a message arrives.
     /// </summary>
     private BlockingCollection<string> sendQueue;
+
+    /// <summary>
+    /// The token of the connection whose handler runs in this flow; it is cancelled when the client goes away.
+    /// </summary>
+    private readonly AsyncLocal<CancellationToken> connectionAborted = new AsyncLocal<CancellationToken>();
 
     protected abstract Task Invoke(IWebSocket webSocket);
 
@@ -68,6 +74,7 @@ internal abstract class WebSocketMiddlewareBase
             var webSocket = await context.WebSockets.AcceptWebSocketAsync();
             var socket = new WebSocketWrapper(webSocket, this.logger);
 
+            this.connectionAborted.Value = context.RequestAborted;
             await Invoke(socket);
         }
         else
@@ -80,8 +87,9 @@ internal abstract class WebSocketMiddlewareBase
     {
         while (true)
         {
-            // Blocks the calling thread until something is queued, even inside this async method.
-            var data = this.sendQueue.Take();
+            // Blocks the calling thread until something is queued, even inside this async method;
+            // throws OperationCanceledException once the connection is aborted.
+            var data = this.sendQueue.Take(this.connectionAborted.Value);
             // A message taken after the socket has stopped being open is dropped, not requeued.
             if (webSocket.Status != ConnectionStatus.Open)
             {

@@ -221,7 +221,7 @@ namespace Fiddler.WebUi.Models.Accounts
                     // client can take the item out of one place and put it in the other.
                     OldComposerCollection = new ComposerCollectionMetadata(requestMovedNotification!.OldCollection, null, currentUserEmail);
                     OldParentFolder = new FolderMetadata(requestMovedNotification.OldFolder.Id, requestMovedNotification.OldFolder.Name);
-                    Item = new RequestMetadata(requestMovedNotification.Request, backendAccount, backendNotification.ComposerCollection.Id, backendNotification.ComposerCollection.Owner, currentUserEmail);
+                    Item = new RequestMetadata(requestMovedNotification.Request, backendAccount, backendNotification.ComposerCollection.Id, requestMovedNotification.Request.Owner, currentUserEmail);
                     ParentFolder = new FolderMetadata(requestMovedNotification.NewFolder.Id, requestMovedNotification.NewFolder.Name);
                     break;
 

@@ -22,8 +22,8 @@ namespace Fiddler.WebUi.Services.NetworkInformation
         private NetworkInformationService()
         {
             networkInformationProvider = new NetworkInformationProvider();
-            // Taken once at construction; later only availability and addresses change, while host
-            // and domain keep their first values.
+            // Taken at construction; later only availability and addresses change. Host and domain
+            // keep their first values, unless the network was unavailable then.
             currentNetworkInformation = networkInformationProvider.GetNetworkInfo();
 
             // The handlers are never detached, which suits a singleton that lives for the whole
@@ -53,6 +53,10 @@ namespace Fiddler.WebUi.Services.NetworkInformation
         /// </summary>
         private void UpdateNetworkAvailability(bool isNetworkAvailable)
         {
+            if (isNetworkAvailable && currentNetworkInformation.hostName == null)
+            {
+                currentNetworkInformation = networkInformationProvider.GetNetworkInfo();
+            }
             currentNetworkInformation.isNetworkAvailable = isNetworkAvailable;
             this.NetworkAvailabilityUpdate?.Invoke(this, currentNetworkInformation.isNetworkAvailable);
         }

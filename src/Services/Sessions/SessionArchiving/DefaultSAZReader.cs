@@ -19,9 +19,18 @@ namespace Fiddler.WebUi.Services.Sessions.SessionArchiving
         public DefaultSAZReader(string archivePath)
         {
             this.archivePath = archivePath;
-            // FileMode.Open throws if the archive does not exist.
-            stream = File.Open(archivePath, FileMode.Open);
-            archive = new ZipArchive(stream);
+            // Opened for reading only; throws if the archive does not exist.
+            stream = File.OpenRead(archivePath);
+            try
+            {
+                archive = new ZipArchive(stream);
+            }
+            catch
+            {
+                // A file that is no archive is released at once.
+                stream.Dispose();
+                throw;
+            }
         }
 
         #region ISAZReader Members

@@ -59,11 +59,11 @@ namespace Fiddler.WebUi.Services.Sessions.SessionArchiving
         }
 
         /// <summary>
-        /// Encryption is not supported, so the password is ignored.
+        /// Encryption is not supported, so the password is not applied and false is returned.
         /// </summary>
         public bool SetPassword(string sPassword)
         {
-            return true;
+            return false;
         }
         #endregion //ISAZWriter Members
 

@@ -32,13 +32,16 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
         /// <returns>Subscription ID</returns>
         internal int Subscribe(Action<Session> onNewSession, Action<Session> onSessionUpdate)
         {
-            int id = nextSubscriptionId;
-            nextSubscriptionId++;
+            lock (synchronizer)
+            {
+                int id = nextSubscriptionId;
+                nextSubscriptionId++;
 
-            LiveSessionsRepositorySubscription subscription = new LiveSessionsRepositorySubscription(id, onNewSession, onSessionUpdate);
-            subscriptions.Add(id, subscription);
+                LiveSessionsRepositorySubscription subscription = new LiveSessionsRepositorySubscription(id, onNewSession, onSessionUpdate);
+                subscriptions.Add(id, subscription);
 
-            return id;
+                return id;
+            }
         }
         
         /// <summary>
@@ -47,7 +50,10 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
         /// <param name="subscriptionId"></param>
         internal void Unsubscribe(int subscriptionId)
         {
-            subscriptions.Remove(subscriptionId);
+            lock (synchronizer)
+            {
+                subscriptions.Remove(subscriptionId);
+            }
         }
 
         /// <summary>
@@ -85,6 +91,11 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
                 // arrive before that are still passed through.
                 if (internalCommunicationSessions.Contains(session))
                 {
+                    // A completed internal session gets no more updates worth tracking, so it leaves the set.
+                    if (IsSessionCompleted(session))
+                    {
+                        internalCommunicationSessions.Remove(session);
+                    }
                     // If the session is internal one, just return. Safety measure, should not be written into the same session twice.
                     return;
                 }
@@ -161,7 +172,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
         private readonly HashSet<Session> sessionsWithInsufficientData = new HashSet<Session>();
 
         /// <summary>
-        /// Sessions judged internal are kept here so their later updates are ignored.
+        /// Sessions judged internal are kept here until they complete, so their updates are ignored.
         /// </summary>
         private readonly HashSet<Session> internalCommunicationSessions = new HashSet<Session>();
 
