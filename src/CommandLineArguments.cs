@@ -54,7 +54,7 @@ namespace Fiddler.WebUi
         {
             result = null;
             error = null;
-            var val = new CommandLineArguments();
+            var parsedArguments = new CommandLineArguments();
 
             foreach (var arg in args)
             {
@@ -72,7 +72,7 @@ namespace Fiddler.WebUi
                         error = PortError;
                         return false;
                     }
-                    val.Port = port;
+                    parsedArguments.Port = port;
                 }
                 else if (arg.StartsWith(LogFolderNamePrefix))
                 {
@@ -82,7 +82,7 @@ namespace Fiddler.WebUi
                         return false;
                     }
 
-                    val.LogDirectory = arg.Substring(LogFolderNamePrefix.Length);
+                    parsedArguments.LogDirectory = arg.Substring(LogFolderNamePrefix.Length);
                 }
                 else if (arg.StartsWith(LogMaxSizePrefix))
                 {
@@ -98,11 +98,11 @@ namespace Fiddler.WebUi
                         return false;
                     }
 
-                    val.LogMaxSize = logMaxSize;
+                    parsedArguments.LogMaxSize = logMaxSize;
                 }
             }
 
-            result = val;
+            result = parsedArguments;
             return true;
         }
     }

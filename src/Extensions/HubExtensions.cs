@@ -55,8 +55,7 @@ namespace Fiddler.WebUi.Extensions
                 }
 
                 // The reply is a JSON string deserialized into TResponse.
-                var deserializedResopnse = JsonConvert.DeserializeObject<TResponse>(response);
-                return deserializedResopnse;
+                return JsonConvert.DeserializeObject<TResponse>(response);
             }
             finally
             {

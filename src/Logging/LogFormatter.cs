@@ -9,7 +9,7 @@ internal class LogFormatter : ILogFormatter<string, string>
 {
     private readonly string logMessageOrigin;
     // reuse string builders
-    [ThreadStatic] private static StringBuilder logMessageFormatter;
+    [ThreadStatic] private static StringBuilder cachedLogBuilder;
     
     public LogFormatter(string logMessageOrigin)
     {
@@ -18,29 +18,29 @@ internal class LogFormatter : ILogFormatter<string, string>
     
     public string FormatLogMessage(LogLevel logLevel, string message, Exception exception)
     {
-        var logFormatter = logMessageFormatter;
+        var logBuilder = cachedLogBuilder;
         // Clears the field while the builder is in use, so a nested call on the same thread gets a
         // new builder instead of the one in use.
-        logMessageFormatter = null;
+        cachedLogBuilder = null;
         
-        logFormatter ??= new StringBuilder();
+        logBuilder ??= new StringBuilder();
 
-        // Local time despite the variable name.
-        var timestampUtc = DateTime.Now;
+        // Local time, not UTC.
+        var timestamp = DateTime.Now;
         // Example: "2021-03-04 05:06:07:089", with a colon before the milliseconds.
-        string timestampString = timestampUtc.ToString("yyyy-MM-dd HH:mm:ss:fff");
+        string timestampString = timestamp.ToString("yyyy-MM-dd HH:mm:ss:fff");
         string logOrigin = string.IsNullOrEmpty(logMessageOrigin) ? string.Empty : logMessageOrigin;
-        logFormatter.AppendLine($"[{timestampString}] [{logLevel.ToString()}] [{logOrigin}] " + (message ?? string.Empty));
+        logBuilder.AppendLine($"[{timestampString}] [{logLevel.ToString()}] [{logOrigin}] " + (message ?? string.Empty));
 
         if (exception != null)
         {
-            logFormatter.AppendLine(exception.ToString());
+            logBuilder.AppendLine(exception.ToString());
         }
 
-        var logFormatterOutput = logFormatter.ToString();
-        logFormatter.Clear();
+        var logFormatterOutput = logBuilder.ToString();
+        logBuilder.Clear();
 
-        logMessageFormatter = logFormatter;
+        cachedLogBuilder = logBuilder;
         return logFormatterOutput;
     }
 }

@@ -15,8 +15,8 @@ internal class Logger : ILogger
     /// <summary>
     /// No category and no filter, so every level except None is enabled.
     /// </summary>
-    public Logger(ILogProcessor<string> logMessageSynchronizer, ILogFormatter<string, string> logFormatter)
-        : this(null, logMessageSynchronizer, logFormatter, null)
+    public Logger(ILogProcessor<string> logProcessor, ILogFormatter<string, string> logFormatter)
+        : this(null, logProcessor, logFormatter, null)
     {
     }
 

@@ -36,11 +36,11 @@ namespace Fiddler.WebUi.Services
             // Composite is checked first. Values of any other type write nothing.
             if(value is CompositeFilterDescriptor)
             {
-                serializer.Serialize(writer, (CompositeFilterDescriptor)value);
+                serializer.Serialize(writer, value);
             }
             else if(value is FilterDescriptor)
             {
-                serializer.Serialize(writer, (FilterDescriptor)value);
+                serializer.Serialize(writer, value);
             }
         }
     }

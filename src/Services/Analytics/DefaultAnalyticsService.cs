@@ -167,7 +167,7 @@ namespace Fiddler.WebUi.Services.Analytics
                 }
 
                 var fiddlerProxy = FiddlerApplication.oProxy;
-                if ((object)fiddlerProxy == null)
+                if (fiddlerProxy == null)
                 {
                     return bypass();
                 }

@@ -9,8 +9,7 @@ namespace Fiddler.WebUi.Services.BinarySerialization {
   internal class Utf8StringEncoder : IStringEncoder {
 
     public byte[] Encode(string data) {
-      byte[] tempResult = System.Text.Encoding.UTF8.GetBytes(data);
-      return tempResult;
+      return System.Text.Encoding.UTF8.GetBytes(data);
     }
 
     /// <summary>
@@ -18,8 +17,7 @@ namespace Fiddler.WebUi.Services.BinarySerialization {
     /// payload decodes lossily.
     /// </summary>
     public string Decode(byte[] data) {
-      var tempResult = System.Text.Encoding.UTF8.GetString(data);
-      return tempResult;
+      return System.Text.Encoding.UTF8.GetString(data);
     }
   }
 }

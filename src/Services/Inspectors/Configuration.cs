@@ -7,6 +7,6 @@ namespace Fiddler.WebUi.Services.Inspectors
         /// <summary>
         /// 1024 * 1024 = 1,048,576 bytes.
         /// </summary>
-        public const int TruncatedHttpMessageLength = (int)1024 * 1024;   //1 MB
+        public const int TruncatedHttpMessageLength = 1024 * 1024;   //1 MB
     }
 }

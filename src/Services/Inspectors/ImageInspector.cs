@@ -14,11 +14,11 @@ namespace Fiddler.WebUi.Services.Inspectors
             this.sessions = sessions;
         }
 
-        public ImageMessage GetImageSessionResponse(Guid sessionssessionsSourceId, int sessionId)
+        public ImageMessage GetImageSessionResponse(Guid sessionsSourceId, int sessionId)
         {
             // Returns null when the session is unknown, so callers must treat null as "no
             // preview".
-            var session = sessions.GetSessionById(sessionssessionsSourceId, sessionId)?.CoreSession;
+            var session = sessions.GetSessionById(sessionsSourceId, sessionId)?.CoreSession;
 
             if (session is null)
             {

@@ -36,11 +36,7 @@ namespace Fiddler.WebUi.Services.NetworkInformation
 
         public string GetHostName()
         {
-            var hostName = string.Empty;
-
-            hostName = Dns.GetHostName();
-
-            return hostName;
+            return Dns.GetHostName();
         }
 
         public string GetDomainName()
@@ -63,12 +59,10 @@ namespace Fiddler.WebUi.Services.NetworkInformation
 
             // Lazy query: interfaces are fetched now, but addresses are only read when the result
             // is enumerated. IPv6 addresses are included.
-            var ipAddresses = availableNetworkInterfaces
+            return availableNetworkInterfaces
                 .Where(i => i.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 .SelectMany(i => i.GetIPProperties().UnicastAddresses)
                 .Select(x => x.Address.ToString());
-
-            return ipAddresses;
         }
     }
 }

@@ -65,8 +65,7 @@ namespace Fiddler.WebUi.Services.NetworkInformation
         {
             // The lazy sequence is stored, so each enumeration by a subscriber queries the
             // interfaces again.
-            IEnumerable<string> ipAddresses = networkInformationProvider.GetLocalMachineIPAddresses();
-            currentNetworkInformation.hostAddresses = ipAddresses;
+            currentNetworkInformation.hostAddresses = networkInformationProvider.GetLocalMachineIPAddresses();
             this.HostAddressesUpdate?.Invoke(this, currentNetworkInformation.hostAddresses);
         }
     }

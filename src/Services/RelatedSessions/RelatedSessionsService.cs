@@ -178,7 +178,7 @@ namespace Fiddler.WebUi.Services.RelatedSessions
 
             // Method is prefixed to the URL so requests to the same URL with another method do not
             // count as duplicates, e.g. "GET" and "POST" on one URL.
-            var sourceSesssionFullUrl = sourceSession.RequestMethod + sourceSession.fullUrl;
+            var sourceSessionMethodAndUrl = sourceSession.RequestMethod + sourceSession.fullUrl;
 
             return this.sessionDataService.GetSessionsBy(
                 sessionsSourceId,
@@ -196,7 +196,7 @@ namespace Fiddler.WebUi.Services.RelatedSessions
                         return false;
                     }
 
-                    if (Utilities.UrlsEquals(sourceSesssionFullUrl,
+                    if (Utilities.UrlsEquals(sourceSessionMethodAndUrl,
                         displaySession.CoreSession.RequestMethod + displaySession.CoreSession.fullUrl))
                     {
                         return true;

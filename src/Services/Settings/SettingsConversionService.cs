@@ -83,9 +83,7 @@ namespace Fiddler.WebUi.Services.Settings
                 .Where(x => typeof(ISettings).IsAssignableFrom(x) && !x.IsInterface && !x.IsAbstract && HasMatchingSettingsVersion(x, systemSettingsVersion)).First();
 
             var json = fileStorage.Read(FileAbout.AppSettings);
-            var systemSettings = (ISettings)serializer.Deserialize(json, type);
-
-            return systemSettings;
+            return (ISettings)serializer.Deserialize(json, type);
         }
 
         /// <summary>
@@ -96,16 +94,14 @@ namespace Fiddler.WebUi.Services.Settings
         private IEnumerable<ISettingsConverter<ISettings, ISettings>> GetSettingsConverters(Type[] assemblyTypes)
         {
             // Settings converters should be ordered by InputSettingsVersion property
-            var allSettingsConverters = assemblyTypes
-                .Where(GetConverterClasses)
+            return assemblyTypes
+                .Where(IsSettingsConverterType)
                 .Select(t => Activator.CreateInstance(t) as ISettingsConverter<ISettings, ISettings>)
                 .Where(t => t.InputSettingsVersion >= systemSettingsVersion)
                 .OrderBy(t => t.InputSettingsVersion);
-
-            return allSettingsConverters;
         }
 
-        private bool GetConverterClasses(Type type)
+        private bool IsSettingsConverterType(Type type)
         {
             return type.GetInterfaces().Any(i =>
                 i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ISettingsConverter<,>));
@@ -123,8 +119,8 @@ namespace Fiddler.WebUi.Services.Settings
 
         private bool HasMatchingSettingsVersion(Type type, uint version)
         {
-            var serializableSettingsAttribute = Attribute.GetCustomAttribute(type, typeof(SettingsVersionAttribute)) as SettingsVersionAttribute;
-            return serializableSettingsAttribute != null && serializableSettingsAttribute.Version == version;
+            var settingsVersionAttribute = Attribute.GetCustomAttribute(type, typeof(SettingsVersionAttribute)) as SettingsVersionAttribute;
+            return settingsVersionAttribute != null && settingsVersionAttribute.Version == version;
         }
     }
 }

@@ -22,24 +22,20 @@ namespace Fiddler.WebUi.Services.Storage {
 
 
     public bool Exists(FileAbout file) {
-      var tempResult = Exists(this.pathsService.GetPathTo(file));
-      return tempResult;
+      return Exists(this.pathsService.GetPathTo(file));
     }
 
     public bool Exists(string filePath) {
-      var tempResult = System.IO.File.Exists(filePath);
-      return tempResult;
+      return System.IO.File.Exists(filePath);
     }
 
     public string? Read(FileAbout file) {
-      var tempResult = this.Read(pathsService.GetPathTo(file));
-      return tempResult;
+      return this.Read(pathsService.GetPathTo(file));
     }
 
     public string? Read(string filePath) {
       try {
-        var tempResult = File.ReadAllText(filePath);
-        return tempResult;
+        return File.ReadAllText(filePath);
       } catch (IOException ex) {
         this.logger.LogError(ex, ex.Message);
         return default;
@@ -109,8 +105,7 @@ namespace Fiddler.WebUi.Services.Storage {
       try {
         var filePath = this.pathsService.GetPathTo(file);
         if (this.Exists(filePath)) {
-          var tempResult = File.GetLastWriteTime(filePath);
-          return tempResult;
+          return File.GetLastWriteTime(filePath);
         }
       } catch (IOException ex) {
         this.logger.LogError(ex, ex.Message);

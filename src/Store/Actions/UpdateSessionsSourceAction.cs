@@ -65,7 +65,7 @@ namespace Fiddler.WebUi.Store.Actions
             // filters.
             snapshotSourceState.GridDataProcessingState = snapshotSourceState.GridDataProcessingState ?? new DataSourceRequest(); 
             snapshotSourceState.GridDataProcessingState.Sorts = Sorting;
-            snapshotSourceState.GridDataProcessingState.Filters = GridFilters.Cast<IFilterDescriptor>().ToList();
+            snapshotSourceState.GridDataProcessingState.Filters = GridFilters.ToList();
             // The fallback is never used because the constructor already replaced a null value.
             snapshotSourceState.AdvancedFilters = AdvancedFilters ?? snapshotSourceState.AdvancedFilters;
 

@@ -68,8 +68,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionArchiving
 
         public Stream GetFileStream(string sFilename)
         {
-            Stream fileStream = archive.GetEntry(sFilename)?.Open();
-            return fileStream;
+            return archive.GetEntry(sFilename)?.Open();
         }
 
         /// <summary>

@@ -57,12 +57,12 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
 
             System.IO.Directory.CreateDirectory(destinationPath);
 
-            var currentCachedFiles = GetSnapshotFilesInfo(sourcePath);
+            var snapshotFiles = GetSnapshotFilesInfo(sourcePath);
             try
             {
-                foreach (var cache in currentCachedFiles)
+                foreach (var snapshotFile in snapshotFiles)
                 {
-                    fileStorage.Move(cache.FullName, Path.Join(destinationPath, cache.Name));
+                    fileStorage.Move(snapshotFile.FullName, Path.Join(destinationPath, snapshotFile.Name));
                 }
             }
             catch (Exception e)
@@ -71,9 +71,9 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
             }
         }
 
-        private string GetSnapshotsFolderPath(IPathsService sourcePathsService)
+        private string GetSnapshotsFolderPath(IPathsService pathsService)
         {
-            return sourcePathsService.GetPathTo(Directory.Snapshots);
+            return pathsService.GetPathTo(Directory.Snapshots);
         }
 
         /// <summary>
@@ -82,10 +82,10 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
         /// </summary>
         public Snapshot CreateSnapshot(string name, IEnumerable<Session> sessions)
         {
-            var snapshotMetada = new Snapshot(name);
-            var pathTo = GetPathToSnapshotArchive(snapshotMetada);
+            var snapshotMetadata = new Snapshot(name);
+            var pathTo = GetPathToSnapshotArchive(snapshotMetadata);
             Utilities.WriteSessionArchive(pathTo, sessions.ToArray(), null, true);
-            return snapshotMetada;
+            return snapshotMetadata;
         }
 
         public void DeleteSnapshot(Snapshot snapshotMetadata)
@@ -176,8 +176,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
         {
             var directory = new DirectoryInfo(snapshotsFolderPath);
             // Throws if the folder does not exist; MoveData checks for the source first.
-            var filesInfo = directory.GetFiles($"*{SnapshotFileExtension}", SearchOption.TopDirectoryOnly);
-            return filesInfo;
+            return directory.GetFiles($"*{SnapshotFileExtension}", SearchOption.TopDirectoryOnly);
         }
 
         public IEnumerable<Session> GetSnapshotSessions(Snapshot snapshotMetadata)
@@ -185,9 +184,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
             var pathToArchive = GetPathToSnapshotArchive(snapshotMetadata);
 
             var sessionsFormat = generalInformationService[GeneralInformationEntry.DefaultSessionsStorageFormat];
-            var storageSessions = this.sessionsImporter.ReadSessions(sessionsFormat, pathToArchive, null);
-
-            return storageSessions;
+            return this.sessionsImporter.ReadSessions(sessionsFormat, pathToArchive, null);
         }
 
         /// <summary>
@@ -206,8 +203,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionData
                 throw new ArgumentException("Snapshot name must not contain path separators.", nameof(snapshotMetadata));
             }
 
-            var pathToArchive = Path.Join(this.pathToSnapshotsFolder, fileName);
-            return pathToArchive;
+            return Path.Join(this.pathToSnapshotsFolder, fileName);
         }
     }
 }

@@ -61,12 +61,10 @@ namespace Fiddler.WebUi.Services.Sessions.SessionUtilities
 
             // The default format is checked first, so it wins over any import format with the same
             // extension. Matching is case-sensitive: "a.HAR" does not match "har".
-            var format = importFormats
+            return importFormats
                 .Prepend(defaultSessionStorageFormat)
                 .FirstOrDefault(f => !String.IsNullOrEmpty(f.FormatFileExtensions
                     .FirstOrDefault(ext => $".{ext}" == fileInfo.Extension)));
-            
-            return format;
         }
 
 
@@ -77,8 +75,7 @@ namespace Fiddler.WebUi.Services.Sessions.SessionUtilities
         {
             string formatName = generalInformationService[GeneralInformationEntry.DefaultSessionsStorageFormat];
             string defaultExtension = generalInformationService[GeneralInformationEntry.DefaultSessionsStorageFormatExtension];
-            SessionStorageFormat format = new SessionStorageFormat(formatName, new string[] { defaultExtension }, false);
-            return format;
+            return new SessionStorageFormat(formatName, new string[] { defaultExtension }, false);
         }
 
         private SessionStorageFormat[] InitializeSessionImportFormats()
