@@ -1,6 +1,7 @@
 using System;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
+using Fiddler.WebUi.Constants;
 using Fiddler.WebUi.Helpers;
 using Fiddler.WebUi.Services;
 using Microsoft.Extensions.Logging;
@@ -39,8 +40,8 @@ namespace Fiddler.WebUi
 
             IWebHostBuilder hostBuilder = WebHost
                 .CreateDefaultBuilder(args)
-                .UseSetting("logFilePath", fileLoggingPath)
-                .UseSetting("logMaxSize", fileMaxSize.ToString())
+                .UseSetting(LoggingConstants.LogFilePathPropertyName, fileLoggingPath)
+                .UseSetting(LoggingConstants.LogMaxSizePropertyName, fileMaxSize.ToString())
                 .UseStartup<Startup>();
 
             if (customArguments.HasPort)

@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Subjects;
 using Fiddler.ProxyServices.Extensions;
+using Fiddler.WebUi.Constants;
 using Fiddler.WebUi.Extensions;
 using Fiddler.WebUi.Helpers;
 using Fiddler.WebUi.Hubs;
@@ -103,7 +104,7 @@ namespace Fiddler.WebUi
             ILoggerFactory loggerFactory)
         {
             ConfigureFileLoggingProvider(loggerFactory);
-            FiddlerCoreLogger = loggerFactory.CreateLogger("FiddlerCoreLogger");
+            FiddlerCoreLogger = loggerFactory.CreateLogger(LoggingConstants.FiddlerCoreLoggerCategory);
 
             // Run custom code when the application has started and when it is stopping
             applicationLifetime.ApplicationStarted.Register(() => ConfigureCustomStartupCode(app.ApplicationServices));
@@ -186,8 +187,8 @@ namespace Fiddler.WebUi
 
         private void ConfigureFileLoggingProvider(ILoggerFactory loggerFactory)
         {
-            var logFilePath = Configuration.GetValue<string>("logFilePath");
-            var logMaxSize = Configuration.GetValue<long>("logMaxSize");
+            var logFilePath = Configuration.GetValue<string>(LoggingConstants.LogFilePathPropertyName);
+            var logMaxSize = Configuration.GetValue<long>(LoggingConstants.LogMaxSizePropertyName);
 
             loggerFactory.AddProvider(new FileLoggerProvider(logFilePath, logMaxSize));
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using Fiddler.WebUi.Constants;
 
 namespace Fiddler.WebUi.Helpers
 {
@@ -18,7 +19,7 @@ namespace Fiddler.WebUi.Helpers
         /// </summary>
         public static string GetLogFilePath(string logDirectory)
         {   
-            return Path.Combine(logDirectory, "netcore.log");
+            return Path.Combine(logDirectory, LoggingConstants.LogFileName);
         }  
         public static string GetLogFilePath()
         {
@@ -38,10 +39,10 @@ namespace Fiddler.WebUi.Helpers
             {
                 // Any other platform gets a fresh timestamped folder per call, e.g.
                 // Logs/2021-03-04_15-30-00, so two calls can return different paths.
-                path = Path.Combine(LoggingHelper.LogsBaseDirectory, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
+                path = Path.Combine(LoggingHelper.LogsBaseDirectory, DateTime.Now.ToString(LoggingConstants.LogFolderNameFormat));
             }
 
-            return Path.Combine(path, "netcore.log");
+            return Path.Combine(path, LoggingConstants.LogFileName);
         }       
     }
 }

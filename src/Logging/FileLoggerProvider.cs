@@ -1,3 +1,4 @@
+using Fiddler.WebUi.Constants;
 using Fiddler.WebUi.Logging.Interfaces;
 using Microsoft.Extensions.Logging;
 
@@ -38,7 +39,7 @@ internal class FileLoggerProvider : ILoggerProvider
         {
             if (netCoreLogger == null)
             {
-                netCoreLogger = new Logger(logProcessor, new LogFormatter("NETCore"));
+                netCoreLogger = new Logger(logProcessor, new LogFormatter(LoggingConstants.NetCoreOriginLabel));
             }
             return netCoreLogger;
         }
@@ -50,7 +51,7 @@ internal class FileLoggerProvider : ILoggerProvider
         {
             if (angularLogger == null)
             {
-                angularLogger = new Logger(logProcessor, new LogFormatter("Angular"));
+                angularLogger = new Logger(logProcessor, new LogFormatter(LoggingConstants.AngularOriginLabel));
             }
             return angularLogger;
         }
@@ -62,7 +63,7 @@ internal class FileLoggerProvider : ILoggerProvider
         {
             if (fiddlerCoreLogger == null)
             {
-                fiddlerCoreLogger = new Logger(logProcessor, new LogFormatter("Fiddler"));
+                fiddlerCoreLogger = new Logger(logProcessor, new LogFormatter(LoggingConstants.FiddlerOriginLabel));
             }
             return fiddlerCoreLogger;
         }
@@ -78,7 +79,7 @@ internal class FileLoggerProvider : ILoggerProvider
         {
             return AngularLogger;
         }
-        if (categoryName == "FiddlerCoreLogger")
+        if (categoryName == LoggingConstants.FiddlerCoreLoggerCategory)
         {
             return FiddlerCoreLogger;
         }

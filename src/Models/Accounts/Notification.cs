@@ -194,27 +194,27 @@ namespace Fiddler.WebUi.Models.Accounts
             // message type.
             switch (backendNotification.Operation)
             {
-                case "ComposerCollectionShared":
-                case "ComposerCollectionUnshared":
+                case ComposerNotificationType.ComposerCollectionShared:
+                case ComposerNotificationType.ComposerCollectionUnshared:
                     Item = ComposerCollection;
                     HandleShareMessage(backendNotification);
                     break;
 
-                case "ComposerCollectionNameUpdated":
+                case ComposerNotificationType.ComposerCollectionNameUpdated:
                     Item = ComposerCollection;
                     var nameUpdatedNotification = backendNotification as ComposerCollectionNameUpdatedMessage;
                     OldName = nameUpdatedNotification!.OldName;
                     break;
 
-                case "ComposerCollectionDeleted":
+                case ComposerNotificationType.ComposerCollectionDeleted:
                     Item = ComposerCollection;
                     break;
 
-                case "ComposerCollectionRequestDeleted":
+                case ComposerNotificationType.ComposerCollectionRequestDeleted:
                     this.HandleRequestMessage(backendNotification, backendAccount, currentUserEmail);
                     break;
 
-                case "ComposerCollectionRequestMoved":
+                case ComposerNotificationType.ComposerCollectionRequestMoved:
                     ItemType = SharableItemType.ComposerRequest;
                     var requestMovedNotification = backendNotification as ComposerCollectionRequestMovedMessage;
                     // A move records both the old and new collection and parent folder, so the
@@ -229,25 +229,25 @@ namespace Fiddler.WebUi.Models.Accounts
                 // a rename. This works by rewriting the message's Operation before the base fields
                 // copy it into Type. For example, old "Login" and new "Sign in" gives
                 // ComposerCollectionRequestNameUpdated.
-                case "ComposerCollectionRequestUpdated":
+                case ComposerNotificationType.ComposerCollectionRequestUpdated:
                     var requestUpdatedNotification = backendNotification as ComposerCollectionRequestUpdatedMessage;
                     HandleRequestMessage(requestUpdatedNotification, backendAccount, currentUserEmail);
                     if (requestUpdatedNotification!.OldName != requestUpdatedNotification.Request.Name)
                     {
-                        backendNotification.Operation = "ComposerCollectionRequestNameUpdated";
+                        backendNotification.Operation = ComposerNotificationType.ComposerCollectionRequestNameUpdated;
                         OldName = requestUpdatedNotification.OldName;
                     }
                     break;
 
-                case "ComposerCollectionRequestCreated":
+                case ComposerNotificationType.ComposerCollectionRequestCreated:
                     this.HandleRequestMessage(backendNotification, backendAccount, currentUserEmail);
                     break;
 
-                case "ComposerCollectionFolderDeleted":
+                case ComposerNotificationType.ComposerCollectionFolderDeleted:
                     this.HandleFolderMessage(backendNotification, backendAccount, currentUserEmail);
                     break;
 
-                case "ComposerCollectionFolderMoved":
+                case ComposerNotificationType.ComposerCollectionFolderMoved:
                     ItemType = SharableItemType.ComposerRequestsFolder;
                     var folderMovedNotification = backendNotification as ComposerCollectionFolderMovedMessage;
                     OldComposerCollection = new ComposerCollectionMetadata(folderMovedNotification!.OldCollection, null, currentUserEmail);
@@ -256,13 +256,13 @@ namespace Fiddler.WebUi.Models.Accounts
                     ParentFolder = new FolderMetadata(folderMovedNotification.NewFolder.Id, folderMovedNotification.NewFolder.Name);
                     break;
 
-                case "ComposerCollectionFolderNameUpdated":
+                case ComposerNotificationType.ComposerCollectionFolderNameUpdated:
                     var folderUpdatedNotification = backendNotification as ComposerCollectionFolderNameUpdatedMessage;
                     this.HandleFolderMessage(backendNotification, backendAccount, currentUserEmail);
                     OldName = folderUpdatedNotification!.OldName;
                     break;
 
-                case "ComposerCollectionFolderCreated":
+                case ComposerNotificationType.ComposerCollectionFolderCreated:
                     this.HandleFolderMessage(backendNotification, backendAccount, currentUserEmail);
                     break;
             }
